@@ -1,0 +1,7 @@
+namespace LitJson
+{
+    /// <summary>
+    /// Creates an empty wrapper for the reader to fill.
+    /// </summary>
+    public delegate IJsonWrapper WrapperFactory ();
+}
