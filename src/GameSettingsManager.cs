@@ -162,6 +162,7 @@ public class GameSettingsManager : DataManager
                     if (float.TryParse(e.Value, out floatvalue))
                     {
                         gameSettingsElementsFloat.Add(e.Key, floatvalue);
+                        if (floatvalue % 1 == 0) gameSettingsElementsInt.Add(e.Key, (int)floatvalue);
                     }
                     else
                     {

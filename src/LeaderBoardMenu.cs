@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using Facebook.MiniJSON;
+using RalroRo.Extensions;
 
 public class LeaderBoardMenu : RalroRoBehaviour
 {

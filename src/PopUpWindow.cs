@@ -1,6 +1,7 @@
 using UnityEngine;
 using RalroRo.Attributes;
 using RalroRo;
+using RalroRo.Extensions;
 using System.Collections.Generic;
 
 [RalroRoSingleton(LoadFromPrefab = true)]
@@ -23,7 +24,7 @@ public class PopUpWindow : RalroRoSingleton<PopUpWindow>
 
 		public CallBackHandler callback;
 
-		public Window(string title, string message, bool ok, bool cancel, CallBackHandler handler)
+		public Window(string title, string message, bool ok, bool cancel, CallBackHandler handler = null)
 		{
 			Title = title;
 			Message = message;

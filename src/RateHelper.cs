@@ -18,8 +18,8 @@ public class RateHelper : RalroRoSingleton<RateHelper>
 	public int UsesPerWeek;
 	public int EventCount;
 	public string currentLocalization;
-	public List<string> DeclinedVersions;
-	public List<string> RatedVersions;
+	public List<string> DeclinedVersions = new List<string>();
+	public List<string> RatedVersions = new List<string>();
 	
 	Dictionary<string, Dictionary<string, string>> languages;
 	/// <summary>
@@ -53,7 +53,7 @@ public class RateHelper : RalroRoSingleton<RateHelper>
 
 	/// <summary>
 	/// Copies saved values from storage onto the singleton after base init; the version lists are
-	/// shared references, not copies.
+	/// shared references, not copies. An unset localization becomes the system language's name.
 	/// </summary>
 	public override void OnInitComplete ()
 	{
@@ -67,14 +67,14 @@ public class RateHelper : RalroRoSingleton<RateHelper>
 		Instance.UsesCount 			= rateHelper.UsesCount;
 		Instance.UsesPerWeek 		= rateHelper.UsesPerWeek;
 		Instance.EventCount 		= rateHelper.EventCount;
-		Instance.currentLocalization = rateHelper.currentLocalization;
+		Instance.currentLocalization = rateHelper.currentLocalization ?? Application.systemLanguage.ToString();
 		Instance.DeclinedVersions 	= rateHelper.DeclinedVersions;
 		Instance.RatedVersions 		= rateHelper.RatedVersions;
 	}
 
 	public bool DeclinedAnyVersion {
 		get { 
-			// Throws if the lists were never restored or assigned.
+			// The lists start empty and are replaced by the stored ones in OnInitComplete.
 			return DeclinedVersions.Count > 0; 
 		}
 	}
@@ -258,6 +258,15 @@ public class RateHelper : RalroRoSingleton<RateHelper>
 
 	public void PromptForRating ()
 	{
+		PopUpWindow.Show(new PopUpWindow.Window(Title, Message, true, true, delegate(bool ok) {
+			if (ok) {
+				RatePanelRated();
+				Application.OpenURL("market://details?id=" + RalroRo.Settings.Component.ComponentSettings.Instance.Target.ReleaseBundleIdentifier);
+			}
+			else {
+				RatePanelCancelled(false);
+			}
+		}));
 	}
 
 	void OnApplicationPause (bool paused)

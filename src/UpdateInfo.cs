@@ -14,6 +14,7 @@ public class UpdateInfo
 
 	[ MySQLField( Ignore = true ), JsonIgnore( JsonIgnoreWhen.Serializing | JsonIgnoreWhen.Deserializing ) ]
 	public const int CODE_MULTIPLE = 2;
+	public enum Codes { CREATE_MERGE = CODE_MULTIPLE }
 	
 	public int ServerID;
 	

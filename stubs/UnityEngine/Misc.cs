@@ -1,0 +1,305 @@
+// Stand-in for the Unity engine (UnityEngine.dll): Time, Input, Debug, Application, Screen, SystemInfo,
+// PlayerPrefs, Gizmos, stored-value components (Camera, Animation, Rigidbody2D, ...) and enums.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
+using System.Runtime.InteropServices;
+using System.Security.Cryptography;
+using System.Text;
+
+namespace UnityEngine
+{
+	public static class Time
+	{
+		public static float time { get; internal set; }
+		public static float deltaTime { get; internal set; }
+		public static float realtimeSinceStartup { get; internal set; }
+		public static float timeScale { get; set; } = 1f;
+	}
+
+	public enum KeyCode
+	{
+		None = 0,
+		Escape = 27
+	}
+
+	public static class Input
+	{
+		internal static Vector3 hostMouse;
+		internal static bool hostHeld;
+		internal static readonly List<KeyCode> pendingKeys = new List<KeyCode>();
+		static readonly List<KeyCode> keysDown = new List<KeyCode>();
+		static bool held, wasHeld, down;
+		static Vector3 mouse;
+
+		internal static void BeginFrame()
+		{
+			mouse = hostMouse;
+			held = hostHeld;
+			down = held && !wasHeld;
+			wasHeld = held;
+			keysDown.AddRange(pendingKeys);
+			pendingKeys.Clear();
+		}
+
+		internal static void EndFrame()
+		{
+			down = false;
+			keysDown.Clear();
+		}
+
+		internal static void Clear()
+		{
+			hostMouse = mouse = Vector3.zero;
+			hostHeld = held = wasHeld = down = false;
+			pendingKeys.Clear();
+			keysDown.Clear();
+		}
+
+		public static Vector3 mousePosition { get { return mouse; } }
+		public static bool GetMouseButtonDown(int button) { return button == 0 && down; }
+		public static bool GetMouseButton(int button) { return button == 0 && held; }
+		public static bool GetKeyDown(KeyCode key) { return keysDown.Contains(key); }
+	}
+
+	public static class Debug
+	{
+		public static void Log(object message) { Console.Out.WriteLine(message); }
+		public static void LogWarning(object message) { Console.Out.WriteLine("Warning: " + message); }
+		public static void LogError(object message) { Console.Out.WriteLine("Error: " + message); }
+	}
+
+	public static class Application
+	{
+		public static string persistentDataPath { get { return EngineHost.PersistentDataPath; } }
+		public static SystemLanguage systemLanguage { get { return EngineHost.Language; } }
+		public static NetworkReachability internetReachability { get { return EngineHost.Reachability; } }
+		public static bool isPlaying { get { return true; } }
+		public static string unityVersion { get { return "4.6.0f3"; } }
+		public static void LoadLevel(string name) { EngineHost.LoadedLevel = name; }
+		public static void OpenURL(string url) { EngineHost.OpenedURL = url; }
+	}
+
+	public static class Screen
+	{
+		public static int width { get { return EngineHost.screenWidth; } }
+		public static int height { get { return EngineHost.screenHeight; } }
+	}
+
+	public static class SystemInfo
+	{
+		public static string deviceName { get { return Environment.MachineName; } }
+		public static string deviceModel { get { return "Headless " + RuntimeInformation.OSArchitecture; } }
+		public static string operatingSystem { get { return RuntimeInformation.OSDescription; } }
+
+		// Stable for this machine and user.
+		public static string deviceUniqueIdentifier
+		{
+			get
+			{
+				byte[] hash = MD5.HashData(Encoding.UTF8.GetBytes(Environment.MachineName + "/" + Environment.UserName));
+				return BitConverter.ToString(hash).Replace("-", "").ToLowerInvariant();
+			}
+		}
+	}
+
+	public static class PlayerPrefs
+	{
+		public static void Save() { }
+	}
+
+	public static class Gizmos
+	{
+		public static void DrawLine(Vector3 from, Vector3 to) { }
+	}
+
+	public enum CameraClearFlags
+	{
+		Skybox = 1,
+		SolidColor = 2,
+		Depth = 3,
+		Nothing = 4
+	}
+
+	public class Camera : Behaviour
+	{
+		public bool isOrthoGraphic;
+		public float orthographicSize = 5f;
+		public int cullingMask = -1;
+		public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
+	}
+
+	// Keeps the clip asked for; nothing is animated.
+	public class Animation : Behaviour
+	{
+		public string clip;
+		public string queued;
+		public bool isPlaying;
+
+		public bool Play(string animation)
+		{
+			clip = animation;
+			queued = null;
+			isPlaying = true;
+			return true;
+		}
+
+		public void CrossFadeQueued(string animation)
+		{
+			queued = animation;
+			isPlaying = true;
+		}
+
+		public void Stop()
+		{
+			queued = null;
+			isPlaying = false;
+		}
+	}
+
+	public class Rigidbody2D : Component
+	{
+		public Vector2 velocity;
+		public float angularVelocity;
+		public float torque;
+
+		public void AddTorque(float torque) { this.torque += torque; }
+	}
+
+	public class Collider2D : Behaviour
+	{
+	}
+
+	public class HingeJoint2D : Behaviour
+	{
+		public Vector2 anchor;
+		public Vector2 connectedAnchor;
+	}
+
+	public class GUITexture : Behaviour
+	{
+	}
+
+	public class Texture : Object
+	{
+	}
+
+	public enum TextureFormat
+	{
+		Alpha8 = 1,
+		RGB24 = 3,
+		RGBA32 = 4,
+		ARGB32 = 5
+	}
+
+	// Headless: there is no screen, so ReadPixels reads black pixels.
+	public class Texture2D : Texture
+	{
+		public int width;
+		public int height;
+		byte[] rgb;
+
+		public Texture2D(int width, int height, TextureFormat format, bool mipmap)
+		{
+			this.width = width;
+			this.height = height;
+			rgb = new byte[width * height * 3];
+		}
+
+		public void ReadPixels(Rect source, int destX, int destY)
+		{
+			for (int y = 0; y < (int)source.height; y++)
+				for (int x = 0; x < (int)source.width; x++)
+					if (x + destX < width && y + destY < height)
+						Array.Clear(rgb, ((y + destY) * width + x + destX) * 3, 3);
+		}
+
+		public void Apply() { }
+
+		public byte[] EncodeToPNG()
+		{
+			MemoryStream raw = new MemoryStream();
+			for (int y = height - 1; y >= 0; y--)
+			{
+				raw.WriteByte(0);
+				raw.Write(rgb, y * width * 3, width * 3);
+			}
+			MemoryStream z = new MemoryStream();
+			using (ZLibStream zs = new ZLibStream(z, CompressionLevel.Optimal, true)) raw.WriteTo(zs);
+			MemoryStream png = new MemoryStream();
+			png.Write(new byte[] { 137, 80, 78, 71, 13, 10, 26, 10 }, 0, 8);
+			byte[] ihdr = new byte[13];
+			BigEndian(ihdr, 0, (uint)width);
+			BigEndian(ihdr, 4, (uint)height);
+			ihdr[8] = 8;
+			ihdr[9] = 2;
+			Chunk(png, "IHDR", ihdr);
+			Chunk(png, "IDAT", z.ToArray());
+			Chunk(png, "IEND", new byte[0]);
+			return png.ToArray();
+		}
+
+		static void BigEndian(byte[] b, int at, uint v)
+		{
+			b[at] = (byte)(v >> 24);
+			b[at + 1] = (byte)(v >> 16);
+			b[at + 2] = (byte)(v >> 8);
+			b[at + 3] = (byte)v;
+		}
+
+		static void Chunk(Stream s, string type, byte[] data)
+		{
+			byte[] head = new byte[8];
+			BigEndian(head, 0, (uint)data.Length);
+			Encoding.ASCII.GetBytes(type, 0, 4, head, 4);
+			s.Write(head, 0, 8);
+			s.Write(data, 0, data.Length);
+			uint crc = 0xFFFFFFFF;
+			for (int i = 4; i < 8 + data.Length; i++)
+			{
+				crc ^= i < 8 ? head[i] : data[i - 8];
+				for (int k = 0; k < 8; k++) crc = (crc & 1) != 0 ? 0xEDB88320 ^ (crc >> 1) : crc >> 1;
+			}
+			byte[] tail = new byte[4];
+			BigEndian(tail, 0, ~crc);
+			s.Write(tail, 0, 4);
+		}
+	}
+
+	public enum SystemLanguage
+	{
+		Afrikaans, Arabic, Basque, Belarusian, Bulgarian, Catalan, Chinese, Czech, Danish, Dutch, English,
+		Estonian, Faroese, Finnish, French, German, Greek, Hebrew, Hungarian, Icelandic, Indonesian, Italian,
+		Japanese, Korean, Latvian, Lithuanian, Norwegian, Polish, Portuguese, Romanian, Russian, SerboCroatian,
+		Slovak, Slovenian, Spanish, Swedish, Thai, Turkish, Ukrainian, Vietnamese, Unknown
+	}
+
+	public enum NetworkReachability
+	{
+		NotReachable,
+		ReachableViaCarrierDataNetwork,
+		ReachableViaLocalAreaNetwork
+	}
+
+	public enum TextAlignment
+	{
+		Left,
+		Center,
+		Right
+	}
+
+	public enum SpriteAlignment
+	{
+		Center,
+		TopLeft,
+		TopCenter,
+		TopRight,
+		LeftCenter,
+		RightCenter,
+		BottomLeft,
+		BottomCenter,
+		BottomRight,
+		Custom
+	}
+}
