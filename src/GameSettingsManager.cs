@@ -40,7 +40,7 @@ public class GameSettingsManager : DataManager
         return gameSettingsElementsFloat[key];
     }
 
-    public static float GetInt(string key)
+    public static int GetInt(string key)
     {
         if (SelectedGameSettings == null)
         {

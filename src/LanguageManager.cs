@@ -75,7 +75,7 @@ public class LanguageManager : DataManager
    
         if (Languages.Count == 0)
         {
-            SelectedLanguage = Directory.GetFiles(FileLocation).Contains(systemLanguage) == false 
+            SelectedLanguage = Directory.GetFiles(FileLocation).Any(item => item.Contains(systemLanguage)) == false 
                 ? ((TextAsset) Resources.Load("DefaultLanguage/English")).text.FromJsonString<Language>()
                 : (FileLocation + "/" + systemLanguage).FromJson<Language>();
             CreateDictionary(SelectedLanguage);
@@ -126,7 +126,7 @@ public class LanguageManager : DataManager
                 return;
             }
 
-            LoadLanguage((string) holder[0]);
+            NetworkManager.GET(DownloadLanguageURL((string) holder[0]), OnLanguageResult, holder[0]);
         }
     }
 
@@ -177,7 +177,7 @@ public class LanguageManager : DataManager
         else 
         {
             Language language;
-            if (Directory.GetFiles(FileLocation).Contains(key))
+            if (Directory.GetFiles(FileLocation).Any(item => item.Contains(key)))
             {
                 language = (FileLocation + "/" + key).FromJson<Language>();
                 Debug.Log("fromxml2");

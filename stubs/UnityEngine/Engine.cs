@@ -85,8 +85,8 @@ namespace UnityEngine
 			Input.Clear();
 			Time.time = 0f;
 			Time.deltaTime = 0f;
+			// realtimeSinceStartup keeps counting, as the process's clock does.
 			Time.timeScale = 1f;
-			Time.realtimeSinceStartup = 0f;
 			AndroidCalls.Clear();
 			androidAnswers.Clear();
 			PlayedSounds.Clear();

@@ -47,13 +47,14 @@ public static class World
     }
 
     /// <summary>
-    /// Builds the example's scene and runs its first frame (Start).
+    /// Builds the example's scene and runs its first half second (Start; buttons take input from
+    /// then on, as at an app start).
     /// </summary>
     public static void Scene()
     {
         Reset();
         global::Scene.Build();
-        Frames(1);
+        Frames(16);
     }
 
     /// <summary>

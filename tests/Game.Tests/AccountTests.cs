@@ -1,0 +1,162 @@
+using System.Collections.Generic;
+using RalroRo.Extensions;
+using UnityEngine;
+using Xunit;
+
+public class AccountTests
+{
+    // The game starts again on the same device: same data folder, a fresh process state.
+    private static void Restart()
+    {
+        string path = EngineHost.PersistentDataPath;
+        World.Reset();
+        EngineHost.PersistentDataPath = path;
+        Scene.Build();
+        World.Frames(1);
+    }
+
+    private static bool Idle()
+    {
+        return World.Until(() => NetworkManager.Requests.Count == 0);
+    }
+
+    [Fact]
+    public void Job13_SignIn()
+    {
+        GameServer.Server server = World.Server();
+        World.Scene();
+        Assert.True(World.Until(() => StorageManager.Data<User>().ID > 0));
+        Assert.True(Idle());
+        User user = StorageManager.Data<User>();
+        UserInfo info = server.Posted("UserInfo")[0].FromJsonString<UserInfo>();
+        Assert.Equal(user.ID, info.CyritiaID);
+        Assert.Equal(user.UserId, info.UserId);
+
+        Restart();
+        Assert.Equal(user.ID, StorageManager.Data<User>().ID);
+        Assert.Equal(user.UserId, StorageManager.Data<User>().UserId);
+        World.Frames(5);
+        Assert.True(Idle());
+        Assert.Single(server.Posted("UserInfo"));
+
+        // Facebook sign-in keeps the name and id; the server answers with the same ID (code 1).
+        FB.HostUserId = "fb1";
+        FB.HostUserName = "Me";
+        FacebookManager.Login();
+        Assert.True(Idle());
+        Assert.Equal("Me", StorageManager.Data<User>().FBName);
+        Assert.Equal("fb1", StorageManager.Data<User>().FBID);
+        Assert.Equal(user.ID, StorageManager.Data<User>().ID);
+        Assert.True(LoginManager.IsLoggedIn);
+        Assert.Equal("fb1", LoginManager.UserId);
+    }
+
+    [Fact]
+    public void Job13_AuthenticateFails()
+    {
+        GameServer.Server server = World.Server();
+        World.Reset();
+        List<User> ok = new List<User>(), failed = new List<User>();
+        UserManager.Authenticate(new User { UserId = string.Empty }, ok.Add, failed.Add);
+        Assert.True(World.Until(() => failed.Count > 0));
+        Assert.Empty(ok);
+        Assert.Equal(-1, failed[0].ID);
+        Assert.Equal(-1, StorageManager.Data<User>().ID);
+        Assert.Empty(server.Posted("UserInfo"));
+    }
+
+    [Fact]
+    public void Job14_Sessions()
+    {
+        GameServer.Server server = World.Server();
+        World.Scene();
+        Assert.True(World.Until(() => StorageManager.Data<User>().ID > 0));
+        SessionManager.LogEvent("played");
+        SessionHistory history = StorageManager.Data<SessionHistory>();
+        Assert.Equal(new[] { SessionTypes.TYPE_START, SessionTypes.TYPE_END }, history.Sessions.ConvertAll(s => s.Type));
+        Assert.Equal(StorageManager.Data<User>().ID, history.UserInfo.CyritiaID);
+
+        Restart();
+        Assert.True(Idle());
+        List<int> types = server.Posted("Session").ConvertAll(b => b.FromJsonString<Session>().Type);
+        types.Sort();
+        Assert.Equal(new[] { SessionTypes.TYPE_START, SessionTypes.TYPE_END }, types);
+        Assert.Equal("played", server.Posted("SessionInfo")[0].FromJsonString<SessionInfo>().Description);
+        Assert.Equal(StorageManager.Data<User>().ID, server.Posted("SessionUserInfo")[0].FromJsonString<SessionUserInfo>().CyritiaID);
+
+        // The next upload sends only this run's records; the sent ones are gone.
+        SessionManager.Synchronize();
+        Assert.True(Idle());
+        Assert.Equal(4, server.Posted("Session").Count);
+        Assert.Single(server.Posted("SessionInfo"));
+        Assert.Single(server.Posted("SessionUserInfo"));
+        SessionManager.Synchronize();
+        Assert.Empty(StorageManager.Data<SessionHistory>().Sessions);
+    }
+
+    [Fact]
+    public void Job14_SessionRules()
+    {
+        GameServer.Server server = World.Server();
+        World.Reset();
+        SessionManager.StartSession();
+        SessionManager.EndSession();
+        SessionHistory history = StorageManager.Data<SessionHistory>();
+        Assert.Single(history.Sessions.FindAll(s => s.Type == SessionTypes.TYPE_END));
+        Session end = history.Sessions.Find(s => s.Type == SessionTypes.TYPE_END);
+        end.TimeStamp = "20000101000000";
+        SessionManager.LogEvent("later");
+        Assert.NotEqual("20000101000000", end.TimeStamp);
+
+        EngineHost.Reachability = NetworkReachability.NotReachable;
+        SessionManager.Synchronize();
+        Assert.Empty(NetworkManager.Requests);
+        Assert.True(history.Sessions.TrueForAll(s => !s.Synced));
+
+        // Once the user info is sent, a new server ID is reported by an update (merge only for Facebook).
+        EngineHost.Reachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+        SessionManager.Synchronize();
+        SessionManager.HandleAuthenticateComplete(new User { ID = 3 });
+        SessionManager.HandleFacebookUpdate(new UpdateInfo { Code = 1, ServerID = 4 });
+        SessionManager.HandleFacebookUpdate(new UpdateInfo { Code = 2, ServerID = 5 });
+        Assert.True(Idle());
+        List<string> updates = server.Posted("SessionUpdateCyritiaId");
+        Assert.Equal(2, updates.Count);
+        Assert.Equal(3, updates[0].FromJsonString<SessionUserInfo>().CyritiaID);
+        Assert.Equal(5, updates[1].FromJsonString<SessionUserInfo>().CyritiaID);
+    }
+
+    [Fact]
+    public void Job16_CloudBackup()
+    {
+        World.Server();
+        World.Scene();
+        FB.HostUserId = "fb1";
+        FacebookManager.Login();
+        StorageManager.Data<SyncableObject>();
+        StorageManager.Save<SyncableObject>();
+        string saved = StorageManager.Data<SyncableObject>().TimeStamp;
+        StorageManager.SaveToCloud(typeof(SyncableObject));
+        Assert.True(Idle());
+
+        // A new device signs in to the same Facebook user and gets the backup.
+        World.Scene();
+        SyncableObject fresh = StorageManager.Data<SyncableObject>();
+        StorageManager.SaveToCloud(typeof(SyncableObject));
+        Assert.DoesNotContain(NetworkManager.Requests.Keys, k => k.Contains("operation=Backup"));
+        FB.HostUserId = "fb1";
+        FacebookManager.Login();
+        StorageManager.RestoreFromCloud();
+        Assert.True(World.Until(() => StorageManager.Data<SyncableObject>() != fresh));
+        Assert.Equal(saved, StorageManager.Data<SyncableObject>().TimeStamp);
+        Assert.Equal("fb1", StorageManager.Data<SyncableObject>().UserId);
+
+        // A local copy newer than the server's stays.
+        SyncableObject newer = StorageManager.Data<SyncableObject>();
+        newer.TimeStamp = "29991231235959";
+        StorageManager.RestoreFromCloud();
+        Assert.True(Idle());
+        World.Frames(5);
+        Assert.Same(newer, StorageManager.Data<SyncableObject>());
+    }
+}

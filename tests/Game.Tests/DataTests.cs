@@ -1,0 +1,84 @@
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using RalroRo.Extensions;
+using UnityEngine;
+using Xunit;
+
+public class DataTests
+{
+    private static string Folder(string name)
+    {
+        return Path.Combine(Application.persistentDataPath, "Documents", name);
+    }
+
+    /// <summary>
+    /// A new run on the same data folder: strings and settings not loaded yet.
+    /// </summary>
+    private static void NewRun()
+    {
+        LanguageManager.Languages.Clear();
+        ((IDictionary)World.Get(typeof(LanguageManager), "languageElements")).Clear();
+        LanguageManager.SelectedLanguage = null;
+        GameSettingsManager.SelectedGameSettings = null;
+        NetworkManager.Requests.Clear();
+    }
+
+    [Fact]
+    public void Job17_LocalisedStrings()
+    {
+        World.Server();
+        World.Reset();
+        Assert.Equal("Play", LanguageManager.Get("Play"));
+        Assert.True(World.Until(() => LanguageManager.Get("Play") == "Play now" && LanguageManager.Languages.Count > 0));
+        Assert.Equal("English,German", string.Join(",", LanguageManager.Languages));
+        Assert.Equal("2", Path.Combine(Folder("Language"), "English").FromJson<Language>().Version);
+        NewRun();
+        EngineHost.Reachability = NetworkReachability.NotReachable;
+        Assert.Equal("No connection.", LanguageManager.Get("ConnectionError"));
+    }
+
+    [Fact]
+    public void Languages_NewerServerVersionReplacesKeptCopy()
+    {
+        World.Server();
+        World.Reset();
+        string kept = Path.Combine(Folder("Language"), "English");
+        Directory.CreateDirectory(Folder("Language"));
+        File.WriteAllText(kept, "{\"Version\":\"1\",\"Entries\":[{\"Key\":\"Play\",\"Value\":\"Old\"}]}");
+        LanguageManager.Get("Play");
+        Assert.True(World.Until(() => LanguageManager.Get("Play") == "Play now", 5f));
+        Assert.Equal("2", kept.FromJson<Language>().Version);
+    }
+
+    [Fact]
+    public void Job18_GameSettings()
+    {
+        World.Server();
+        World.Reset();
+        Assert.Equal(2.5f, GameSettingsManager.GetFloat("ScrollSpeed"));
+        Assert.Equal(3, GameSettingsManager.GetInt("StartPotions"));
+        Assert.True(GameSettingsManager.GetBoolean("ShowTutorial"));
+        Assert.Equal("Tap to fly", GameSettingsManager.GetString("WelcomeText"));
+        Assert.True(World.Until(() => GameSettingsManager.GetString("WelcomeText") == "Tap to flap"));
+        Assert.Equal(3.5f, GameSettingsManager.GetFloat("ScrollSpeed"));
+        Assert.Equal(5, GameSettingsManager.GetInt("StartPotions"));
+        Assert.False(GameSettingsManager.GetBoolean("ShowTutorial"));
+        Assert.Equal("2", Path.Combine(Folder("GameSettings"), "settings").FromJson<GameSettings>().Version);
+        NewRun();
+        EngineHost.Reachability = NetworkReachability.NotReachable;
+        Assert.Equal(3.5f, GameSettingsManager.GetFloat("ScrollSpeed"));
+    }
+
+    [Fact]
+    public void GameSettings_TypedLookupsWithoutServer()
+    {
+        World.Reset();
+        EngineHost.Reachability = NetworkReachability.NotReachable;
+        Assert.Equal(3f, GameSettingsManager.GetFloat("StartPotions"));
+        Assert.Throws<KeyNotFoundException>(() => GameSettingsManager.GetInt("ScrollSpeed"));
+        Assert.Throws<KeyNotFoundException>(() => GameSettingsManager.GetString("ShowTutorial"));
+        World.Frames(3);
+        Assert.Equal(2.5f, GameSettingsManager.GetFloat("ScrollSpeed"));
+    }
+}
