@@ -9,6 +9,6 @@ dotnet build example/Example.csproj -v q --nologo -clp:ErrorsOnly >&2
 dotnet build stubs/GameServer/GameServer.csproj -v q --nologo -clp:ErrorsOnly >&2
 dotnet run --no-build --project stubs/GameServer -- "$PORT" &
 SERVER=$!
-trap 'kill $SERVER' EXIT
+trap 'kill $SERVER; wait $SERVER || true' EXIT
 until (exec 3<>"/dev/tcp/127.0.0.1/$PORT") 2>/dev/null; do sleep 0.2; done
 HTTP_PROXY=http://127.0.0.1:$PORT dotnet run --no-build --project example -- "$@"

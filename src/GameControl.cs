@@ -1,3 +1,4 @@
+using RalroRo.Extensions;
 using RalroRo.Settings.Component;
 using UnityEngine;
 
@@ -122,6 +123,8 @@ public class GameControl : RalroRoBehaviour
         StorageManager.Save<UserData>();
         MapActivator.Reactivate();
         Player.Respawn();
+        // Respawn flaps upward only; the run goes on forward too.
+        Player.instance.rigidbody2D.velocity = Player.instance.rigidbody2D.velocity.SetX(Player.ForwardVelocity);
     }
 
     void EndRun()

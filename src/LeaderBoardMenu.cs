@@ -98,7 +98,7 @@ public class LeaderBoardMenu : RalroRoBehaviour
                 // reuse, so a pooled row keeps whatever alpha it was last given.
                 if (ElemCount % 2 == 1)
                     Country.SetColor(Country.ColorTint.SetAlpha(0.1f));
-                Country.SetVisible(true);
+                Country.SetVisible(true, true);
                 // Each entry sits one Step (0.055) below the previous, e.g. the third row starts
                 // at 0.745 - 2*0.055 = 0.635.
                 StartPosition -= Step;
@@ -109,7 +109,7 @@ public class LeaderBoardMenu : RalroRoBehaviour
             // table leaves no stale names on screen.
             for (int j = CurrentLeaderBoard.Table.Count; j < Countries.Count; j++ )
             {
-                Countries[j].SetVisible(false);
+                Countries[j].SetVisible(false, true);
             }
         }
 

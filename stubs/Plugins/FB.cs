@@ -1,4 +1,5 @@
 // Stand-in for the Facebook SDK (FB, FBResult, Facebook.HttpMethod): a sign-in service the host configures; no network.
+using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using LitJson;
@@ -152,9 +153,25 @@ public static class FB {
 		return JsonMapper.ToJson(new Dictionary<string, string> { { "id", UserId }, { "name", HostUserName } });
 	}
 
+	private static MonoBehaviour answers;
+
+	/// <summary>
+	/// Answers on the next frame, as the SDK's answers come back from its service.
+	/// </summary>
 	private static void Answer(FacebookDelegate callback, string text, string error) {
 		if (callback != null) {
-			callback(new FBResult(text, error));
+			if (answers == null) {
+				answers = new GameObject("FacebookAnswers").AddComponent<Answers>();
+			}
+			answers.StartCoroutine(Later(callback, new FBResult(text, error)));
 		}
+	}
+
+	private static IEnumerator Later(FacebookDelegate callback, FBResult result) {
+		yield return null;
+		callback(result);
+	}
+
+	private class Answers : MonoBehaviour {
 	}
 }

@@ -424,7 +424,7 @@ namespace UnityEngine
 			foreach (Component c in src.components)
 			{
 				if (c is Transform || c.destroyed) continue;
-				Component n = (Component)Activator.CreateInstance(c.GetType(), true);
+				Component n = (Component)Create(c.GetType());
 				copy.Attach(n);
 				if (c is Behaviour) ((Behaviour)n).enabled = ((Behaviour)c).enabled;
 				map[c] = n;
@@ -437,6 +437,19 @@ namespace UnityEngine
 				child.active = t.go.active;
 			}
 			return copy;
+		}
+
+		// A component without a parameterless constructor is made as Unity makes it: no constructor of its
+		// own runs, the nearest base's parameterless one (and so the base field initialisers) does.
+		internal static object Create(Type type)
+		{
+			if (type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
+				return Activator.CreateInstance(type, true);
+			object o = System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
+			Type t = type.BaseType;
+			while (t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) == null) t = t.BaseType;
+			t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null).Invoke(o, null);
+			return o;
 		}
 
 		static bool Serialized(FieldInfo f)

@@ -122,7 +122,7 @@ namespace UnityEngine
 
 		public Component AddComponent(Type type)
 		{
-			Component c = (Component)Activator.CreateInstance(type, true);
+			Component c = (Component)Engine.Create(type);
 			Attach(c);
 			if (Engine.Live(this)) Engine.Wake(c);
 			return c;

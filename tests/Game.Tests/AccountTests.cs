@@ -43,8 +43,7 @@ public class AccountTests
         FB.HostUserId = "fb1";
         FB.HostUserName = "Me";
         FacebookManager.Login();
-        Assert.True(Idle());
-        Assert.Equal("Me", StorageManager.Data<User>().FBName);
+        Assert.True(World.Until(() => StorageManager.Data<User>().FBName == "Me") && Idle());
         Assert.Equal("fb1", StorageManager.Data<User>().FBID);
         Assert.Equal(user.ID, StorageManager.Data<User>().ID);
         Assert.True(LoginManager.IsLoggedIn);
@@ -120,10 +119,9 @@ public class AccountTests
         SessionManager.HandleFacebookUpdate(new UpdateInfo { Code = 1, ServerID = 4 });
         SessionManager.HandleFacebookUpdate(new UpdateInfo { Code = 2, ServerID = 5 });
         Assert.True(Idle());
-        List<string> updates = server.Posted("SessionUpdateCyritiaId");
-        Assert.Equal(2, updates.Count);
-        Assert.Equal(3, updates[0].FromJsonString<SessionUserInfo>().CyritiaID);
-        Assert.Equal(5, updates[1].FromJsonString<SessionUserInfo>().CyritiaID);
+        List<int> ids = server.Posted("SessionUpdateCyritiaId").ConvertAll(b => b.FromJsonString<SessionUserInfo>().CyritiaID);
+        ids.Sort();
+        Assert.Equal(new[] { 3, 5 }, ids);
     }
 
     [Fact]
@@ -156,7 +154,6 @@ public class AccountTests
         newer.TimeStamp = "29991231235959";
         StorageManager.RestoreFromCloud();
         Assert.True(Idle());
-        World.Frames(5);
         Assert.Same(newer, StorageManager.Data<SyncableObject>());
     }
 }

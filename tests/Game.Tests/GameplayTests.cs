@@ -27,10 +27,8 @@ public class GameplayTests
         return ((CyriTiaGUILabel)Scene.Control.PanelMenu[key]).Text;
     }
 
-    // Buttons answer only half a second after the clock's start (InputManager.IsButtonPressed).
     static void Play()
     {
-        World.Frames(16);
         World.Click(Popup("Cancel"));
         World.Click(Scene.Control.PanelMenu["Play"]);
     }
@@ -130,10 +128,12 @@ public class GameplayTests
         Assert.True(bird.IsAlive);
         Assert.Equal(12f, bird.transform.position.x);
         Assert.Equal(0.86f, bird.transform.position.y);
-        Assert.Equal(8.8f, bird.rigidbody2D.velocity.y);
+        // The run goes on: upward and forward again.
+        Assert.Equal(new Vector2(Player.ForwardVelocity, 8.8f), bird.rigidbody2D.velocity);
         Assert.Equal(bird.OpenEye.transform.position.y, bird.Eye.transform.position.y);
+        World.Frames(15);
         Assert.Equal(9, bird.gameObject.layer);
-        World.Frames(30);
+        World.Frames(15);
         Assert.Equal(0, bird.gameObject.layer);
         Assert.Equal(GameControl.Screen.Game, GameControl.Instance.CurrentScreen);
 

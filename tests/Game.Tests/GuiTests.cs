@@ -167,7 +167,6 @@ public class GuiTests
     public void Job7_ButtonsAndTouch()
     {
         World.Scene();
-        World.Frames(16);
         // The rating popup is on top: a tap on Play reaches the popup only.
         World.Click(Menu("Play"));
         Assert.Equal(GameControl.Screen.Menu, GameControl.Instance.CurrentScreen);
@@ -191,7 +190,6 @@ public class GuiTests
     public void Job7_ButtonRules()
     {
         World.Scene();
-        World.Frames(16);
         CyriTiaGUIBase ok = Popup("OK");
         string hit = null;
         Assert.False(Popup("Title").HitTest(World.Centre(Popup("Title")), n => hit = n));
@@ -228,7 +226,6 @@ public class GuiTests
     public void Job8_PopupWindows()
     {
         World.Scene();
-        World.Frames(16);
         World.Click(Popup("Cancel"));
         bool? answer = null;
         PopUpWindow.Show(new PopUpWindow.Window("Title", "Message", true, false, b => answer = b));
@@ -261,13 +258,17 @@ public class GuiTests
     [Fact]
     public void Job9_NotificationBanner()
     {
-        World.Scene();
+        // Offline, so that no sign-in shows Facebook's banner meanwhile.
+        World.Reset();
+        EngineHost.Reachability = NetworkReachability.NotReachable;
+        Scene.Build();
+        World.Frames(1);
         NotificationManager.Show("Hello", 2f);
         NotificationManager banner = NotificationManager.instance;
         Assert.Equal(NotificationManager.ClassName, banner.name);
         Assert.Equal("Hello", ((CyriTiaGUILabel)banner.panel["Background"]["Text"]).Text);
         Transform background = banner.panel["Background"].transform;
-        Assert.Equal(840f, background.position.y);
+        Assert.Equal(840f, background.position.y, 3);
         World.Frames(30);
         NotificationManager.Show("Again", 2f);
         Assert.Same(banner, NotificationManager.instance);

@@ -39,7 +39,8 @@ public class LeaderBoardTests
     {
         World.Server();
         World.Scene();
-        typeof(InputManager).GetField("lastButtonTime", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, -1f);
+        // Presses in the process's first half second are ignored (see test-notes).
+        World.Frames(16);
         World.Click(PopUpWindow.instance.panel["Background"]["Cancel"]);
         Assert.True(World.Until(() => StorageManager.Data<User>().ID > 0));
         for (int i = 0; i < 30; i++)
@@ -146,7 +147,7 @@ public class LeaderBoardTests
 
         World.Click(Board["FrontLayer"]["BottomTop"]["Globe"]);
         Assert.Equal("Player 129", Text(rows[0]["Name"]));
-        Assert.True(Shown(rows[3]));
+        Assert.True(Shown(rows[3]) && Shown(rows[3]["Name"]));
         Assert.Equal("Total Users: 31", Text(Board["FrontLayer"]["BottomBottom"]["TotalUsers"]));
     }
 
