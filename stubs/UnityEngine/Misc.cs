@@ -3,7 +3,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.IO.Compression;
 using System.Runtime.InteropServices;
 using System.Security.Cryptography;
 using System.Text;
@@ -193,77 +192,25 @@ namespace UnityEngine
 		ARGB32 = 5
 	}
 
-	// Headless: there is no screen, so ReadPixels reads black pixels.
+	// Headless: there is no screen to read, so a texture holds its size and nothing to encode.
 	public class Texture2D : Texture
 	{
 		public int width;
 		public int height;
-		byte[] rgb;
 
 		public Texture2D(int width, int height, TextureFormat format, bool mipmap)
 		{
 			this.width = width;
 			this.height = height;
-			rgb = new byte[width * height * 3];
 		}
 
-		public void ReadPixels(Rect source, int destX, int destY)
-		{
-			for (int y = 0; y < (int)source.height; y++)
-				for (int x = 0; x < (int)source.width; x++)
-					if (x + destX < width && y + destY < height)
-						Array.Clear(rgb, ((y + destY) * width + x + destX) * 3, 3);
-		}
+		public void ReadPixels(Rect source, int destX, int destY) { }
 
 		public void Apply() { }
 
 		public byte[] EncodeToPNG()
 		{
-			MemoryStream raw = new MemoryStream();
-			for (int y = height - 1; y >= 0; y--)
-			{
-				raw.WriteByte(0);
-				raw.Write(rgb, y * width * 3, width * 3);
-			}
-			MemoryStream z = new MemoryStream();
-			using (ZLibStream zs = new ZLibStream(z, CompressionLevel.Optimal, true)) raw.WriteTo(zs);
-			MemoryStream png = new MemoryStream();
-			png.Write(new byte[] { 137, 80, 78, 71, 13, 10, 26, 10 }, 0, 8);
-			byte[] ihdr = new byte[13];
-			BigEndian(ihdr, 0, (uint)width);
-			BigEndian(ihdr, 4, (uint)height);
-			ihdr[8] = 8;
-			ihdr[9] = 2;
-			Chunk(png, "IHDR", ihdr);
-			Chunk(png, "IDAT", z.ToArray());
-			Chunk(png, "IEND", new byte[0]);
-			return png.ToArray();
-		}
-
-		static void BigEndian(byte[] b, int at, uint v)
-		{
-			b[at] = (byte)(v >> 24);
-			b[at + 1] = (byte)(v >> 16);
-			b[at + 2] = (byte)(v >> 8);
-			b[at + 3] = (byte)v;
-		}
-
-		static void Chunk(Stream s, string type, byte[] data)
-		{
-			byte[] head = new byte[8];
-			BigEndian(head, 0, (uint)data.Length);
-			Encoding.ASCII.GetBytes(type, 0, 4, head, 4);
-			s.Write(head, 0, 8);
-			s.Write(data, 0, data.Length);
-			uint crc = 0xFFFFFFFF;
-			for (int i = 4; i < 8 + data.Length; i++)
-			{
-				crc ^= i < 8 ? head[i] : data[i - 8];
-				for (int k = 0; k < 8; k++) crc = (crc & 1) != 0 ? 0xEDB88320 ^ (crc >> 1) : crc >> 1;
-			}
-			byte[] tail = new byte[4];
-			BigEndian(tail, 0, ~crc);
-			s.Write(tail, 0, 4);
+			return new byte[0];
 		}
 	}
 
