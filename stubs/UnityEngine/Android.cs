@@ -8,7 +8,7 @@ namespace UnityEngine
 	{
 		readonly string className;
 
-		internal AndroidJavaObject(string className, bool stand)
+		internal AndroidJavaObject(string className)
 		{
 			this.className = className;
 		}
@@ -35,17 +35,11 @@ namespace UnityEngine
 
 		public void CallStatic(string methodName, params object[] args) { Record(methodName, args); }
 
-		public T CallStatic<T>(string methodName, params object[] args)
-		{
-			Record(methodName, args);
-			return Answer<T>(methodName);
-		}
-
 		public T GetStatic<T>(string fieldName)
 		{
 			Record(fieldName, new object[0]);
 			if (EngineHost.androidAnswers.ContainsKey(fieldName) || typeof(T) != typeof(AndroidJavaObject)) return Answer<T>(fieldName);
-			return (T)(object)new AndroidJavaObject(className + "." + fieldName, true);
+			return (T)(object)new AndroidJavaObject(className + "." + fieldName);
 		}
 
 		public void Dispose() { }
@@ -53,6 +47,6 @@ namespace UnityEngine
 
 	public class AndroidJavaClass : AndroidJavaObject
 	{
-		public AndroidJavaClass(string className) : base(className, true) { }
+		public AndroidJavaClass(string className) : base(className) { }
 	}
 }

@@ -241,9 +241,6 @@ namespace UnityEngine
 			get { return (object)parentT == null ? localScl : Mul(parentT.lossyScale, localScl); }
 		}
 
-		public int childCount { get { return children.Count; } }
-		public Transform GetChild(int index) { return children[index]; }
-
 		public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
 	}
 
