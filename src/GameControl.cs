@@ -36,8 +36,9 @@ public class GameControl : RalroRoBehaviour
         UserManager.OnUpdateFacebook += SessionManager.HandleFacebookUpdate;
         UserManager.OnUpdateFacebook -= LeaderBoardManager.HandleFacebookUpdate;
         UserManager.OnUpdateFacebook += LeaderBoardManager.HandleFacebookUpdate;
-        UserManager.Login();
+        // The session's user info must exist before a stored user's login reports its id.
         SessionManager.StartSession();
+        UserManager.Login();
         // The menu goes under InputManager before the rating check, whose popup must stay on top.
         InputManager.AddToTop(PanelMenu, OnPanelTouch);
         ShowMenu(true);

@@ -116,7 +116,7 @@ public class GameSettingsManager : DataManager
                 return;
             }
 
-            if (string.CompareOrdinal(SelectedGameSettings.Version, result.text) >= 0)
+            if (long.Parse(SelectedGameSettings.Version) >= onlineVersion)
             {
                 return;
             }

@@ -121,7 +121,7 @@ public class LanguageManager : DataManager
                 return;
             }
 
-            if (string.CompareOrdinal(SelectedLanguage.Version, result.text) >= 0)
+            if (long.Parse(SelectedLanguage.Version) >= onlineVersion)
             {
                 return;
             }
@@ -205,7 +205,7 @@ public class LanguageManager : DataManager
         }
         else
         {
-            Languages.AddRange(Directory.GetFiles(FileLocation));
+            Languages.AddRange(Directory.GetFiles(FileLocation).Select(Path.GetFileName));
         }
     }
 

@@ -126,7 +126,7 @@ public static class LeaderBoardManager
             StorageManager.Data<UserData>().BestScore = info.Score;
         }
 
-        StorageManager.Save(typeof(User));
+        StorageManager.Save(typeof(UserData));
 
         OnScoreUpdated();
     }

@@ -53,7 +53,8 @@ public class RateHelper : RalroRoSingleton<RateHelper>
 
 	/// <summary>
 	/// Copies saved values from storage onto the singleton after base init; the version lists are
-	/// shared references, not copies. An unset localization becomes the system language's name.
+	/// shared references, not copies. An unset localization becomes the system language's name,
+	/// or English when RateLanguages holds no texts for it.
 	/// </summary>
 	public override void OnInitComplete ()
 	{
@@ -67,7 +68,8 @@ public class RateHelper : RalroRoSingleton<RateHelper>
 		Instance.UsesCount 			= rateHelper.UsesCount;
 		Instance.UsesPerWeek 		= rateHelper.UsesPerWeek;
 		Instance.EventCount 		= rateHelper.EventCount;
-		Instance.currentLocalization = rateHelper.currentLocalization ?? Application.systemLanguage.ToString();
+		string systemLanguage = Languages.ContainsKey(Application.systemLanguage.ToString()) ? Application.systemLanguage.ToString() : SystemLanguage.English.ToString();
+		Instance.currentLocalization = rateHelper.currentLocalization ?? systemLanguage;
 		Instance.DeclinedVersions 	= rateHelper.DeclinedVersions;
 		Instance.RatedVersions 		= rateHelper.RatedVersions;
 	}

@@ -125,6 +125,20 @@ public class AccountTests
     }
 
     [Fact]
+    public void Sessions_StartWithStoredUserAndNoHistory()
+    {
+        // A signed-in user whose session history is gone: the start completes and the new
+        // session's user info gets the stored ID.
+        World.Server();
+        World.Reset();
+        StorageManager.Data<User>().ID = 5;
+        StorageManager.Save<User>();
+        Restart();
+        Assert.Equal(5, StorageManager.Data<SessionHistory>().UserInfo.CyritiaID);
+        Assert.True(PopUpWindow.instance.gameObject.activeSelf);
+    }
+
+    [Fact]
     public void Job16_CloudBackup()
     {
         World.Server();

@@ -32,23 +32,45 @@ public class DataTests
         Assert.Equal("Play", LanguageManager.Get("Play"));
         Assert.True(World.Until(() => LanguageManager.Get("Play") == "Play now" && LanguageManager.Languages.Count > 0));
         Assert.Equal("English,German", string.Join(",", LanguageManager.Languages));
-        Assert.Equal("2", Path.Combine(Folder("Language"), "English").FromJson<Language>().Version);
+        Assert.Equal("10", Path.Combine(Folder("Language"), "English").FromJson<Language>().Version);
         NewRun();
         EngineHost.Reachability = NetworkReachability.NotReachable;
         Assert.Equal("No connection.", LanguageManager.Get("ConnectionError"));
     }
 
-    [Fact]
-    public void Languages_NewerServerVersionReplacesKeptCopy()
+    private static void Keep(string language, string version, string play)
     {
+        Directory.CreateDirectory(Folder("Language"));
+        File.WriteAllText(Path.Combine(Folder("Language"), language), "{\"Version\":\"" + version + "\",\"Entries\":[{\"Key\":\"Play\",\"Value\":\"" + play + "\"}]}");
+    }
+
+    [Fact]
+    public void Languages_KeptCopyReplacedByNewerVersionOnly()
+    {
+        // Versions are numbers: the server's 10 is newer than a kept 9.
         World.Server();
         World.Reset();
-        string kept = Path.Combine(Folder("Language"), "English");
-        Directory.CreateDirectory(Folder("Language"));
-        File.WriteAllText(kept, "{\"Version\":\"1\",\"Entries\":[{\"Key\":\"Play\",\"Value\":\"Old\"}]}");
+        Keep("English", "9", "Old");
         LanguageManager.Get("Play");
         Assert.True(World.Until(() => LanguageManager.Get("Play") == "Play now", 5f));
-        Assert.Equal("2", kept.FromJson<Language>().Version);
+        Assert.Equal("10", Path.Combine(Folder("Language"), "English").FromJson<Language>().Version);
+
+        NewRun();
+        Keep("English", "10", "Old");
+        Assert.Equal("Old", LanguageManager.Get("Play"));
+        Assert.True(World.Until(() => NetworkManager.Requests.Count == 0));
+        Assert.Equal("Old", LanguageManager.Get("Play"));
+    }
+
+    [Fact]
+    public void Languages_OfflinePicksKeptSystemLanguage()
+    {
+        World.Reset();
+        EngineHost.Reachability = NetworkReachability.NotReachable;
+        EngineHost.Language = SystemLanguage.German;
+        Keep("English", "10", "Play");
+        Keep("German", "10", "Spielen");
+        Assert.Equal("Spielen", LanguageManager.Get("Play"));
     }
 
     [Fact]
@@ -64,7 +86,7 @@ public class DataTests
         Assert.Equal(3.5f, GameSettingsManager.GetFloat("ScrollSpeed"));
         Assert.Equal(5, GameSettingsManager.GetInt("StartPotions"));
         Assert.False(GameSettingsManager.GetBoolean("ShowTutorial"));
-        Assert.Equal("2", Path.Combine(Folder("GameSettings"), "settings").FromJson<GameSettings>().Version);
+        Assert.Equal("10", Path.Combine(Folder("GameSettings"), "settings").FromJson<GameSettings>().Version);
         NewRun();
         EngineHost.Reachability = NetworkReachability.NotReachable;
         Assert.Equal(3.5f, GameSettingsManager.GetFloat("ScrollSpeed"));

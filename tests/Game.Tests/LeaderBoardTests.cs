@@ -1,3 +1,4 @@
+using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net;
@@ -185,6 +186,8 @@ public class LeaderBoardTests
         Assert.True(World.Until(() => NetworkManager.Requests.Count == 0));
         LeaderBoardManager.HandleFacebookUpdate(new UpdateInfo { Code = 1, ServerID = 5, LocalID = 5 });
         Assert.True(World.Until(() => StorageManager.Data<UserData>().BestScore == 20));
+        ((IDictionary)World.Get(typeof(StorageManager), "data")).Clear();
+        Assert.Equal(20, StorageManager.Data<UserData>().BestScore);
 
         // A lower server score is replaced by the local best.
         StorageManager.Data<UserData>().BestScore = 30;

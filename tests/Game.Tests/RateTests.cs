@@ -94,4 +94,13 @@ public class RateTests
         World.Frames(1);
         Assert.Equal(6, RateHelper.Instance.UsesCount);
     }
+
+    [Fact]
+    public void Rate_SystemLanguageWithoutTextsFallsBackToEnglish()
+    {
+        World.Reset();
+        EngineHost.Language = SystemLanguage.German;
+        Assert.Equal("English", RateHelper.Instance.currentLocalization);
+        Assert.Equal("Rate this game", RateHelper.Instance.Title);
+    }
 }
