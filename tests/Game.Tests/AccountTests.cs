@@ -8,9 +8,7 @@ public class AccountTests
     // The game starts again on the same device: same data folder, a fresh process state.
     private static void Restart()
     {
-        string path = EngineHost.PersistentDataPath;
-        World.Reset();
-        EngineHost.PersistentDataPath = path;
+        World.Reset(true);
         Scene.Build();
         World.Frames(1);
     }

@@ -40,7 +40,7 @@ public class LeaderBoardTests
     {
         World.Server();
         World.Scene();
-        // Presses in the process's first half second are ignored (see test-notes).
+        // InputManager ignores presses in the process's first half second.
         World.Frames(16);
         World.Click(PopUpWindow.instance.panel["Background"]["Cancel"]);
         Assert.True(World.Until(() => StorageManager.Data<User>().ID > 0));

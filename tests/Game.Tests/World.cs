@@ -19,15 +19,25 @@ using Xunit;
 public static class World
 {
     private static GameServer.Server server;
+    private static string folder;
 
     /// <summary>
-    /// Empties the engine, the game's static caches and the Facebook stand-in; a new data folder.
+    /// Empties the engine, the game's static caches and the Facebook stand-in; a new data folder
+    /// in place of the last one, or the same one for a restart on the same device.
     /// </summary>
-    public static void Reset()
+    public static void Reset(bool keepData = false)
     {
         EngineHost.Reset();
-        EngineHost.PersistentDataPath = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(EngineHost.PersistentDataPath);
+        if (!keepData)
+        {
+            if (folder != null && Directory.Exists(folder))
+            {
+                Directory.Delete(folder, true);
+            }
+            folder = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+        }
+        EngineHost.PersistentDataPath = folder;
         FB.HostReset();
         Clear(typeof(StorageManager), "data");
         Set(typeof(SessionManager), "sessionEnd", null);
