@@ -80,10 +80,17 @@ public static class Program
                     case "show":
                         Show();
                         break;
+                    case "facebook":
+                        FB.HostUserId = word[1];
+                        FB.HostUserName = string.Join(" ", word, 2, word.Length - 2);
+                        break;
+                    case "friend":
+                        FB.HostScores.Add(new FBScore { Id = word[1], Name = string.Join(" ", word, 2, word.Length - 3), Score = int.Parse(word[word.Length - 1]) });
+                        break;
                     case "quit":
                         return;
                     default:
-                        Console.WriteLine("commands: click X Y, press X Y, drag X Y, release, key escape, wait SECONDS, bird X Y, hit obstacle|terrain, show, quit");
+                        Console.WriteLine("commands: click X Y, press X Y, drag X Y, release, key escape, wait SECONDS, bird X Y, hit obstacle|terrain, show, facebook ID NAME, friend ID NAME SCORE, quit");
                         break;
                 }
             }
