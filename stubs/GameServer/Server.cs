@@ -133,14 +133,15 @@ namespace GameServer
                     User user = body.FromJsonString<User>();
                     UpdateInfo info = new UpdateInfo { Code = 1, ServerID = user.ID, LocalID = user.ID };
                     int owner;
-                    if (facebookIds.TryGetValue(user.FBID ?? string.Empty, out owner) && owner != user.ID)
+                    if (!string.IsNullOrEmpty(user.FBID) && facebookIds.TryGetValue(user.FBID, out owner) && owner != user.ID)
                     {
                         info.Code = 2;
                         info.ServerID = owner;
                     }
                     else
                     {
-                        facebookIds[user.FBID ?? string.Empty] = user.ID;
+                        if (!string.IsNullOrEmpty(user.FBID))
+                            facebookIds[user.FBID] = user.ID;
                         users[user.ID] = user;
                     }
                     return info.ToJson();

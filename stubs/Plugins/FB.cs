@@ -8,8 +8,7 @@ using UnityEngine;
 namespace Facebook {
 	public enum HttpMethod {
 		GET,
-		POST,
-		DELETE
+		POST
 	}
 }
 

@@ -1,10 +1,8 @@
 // Stand-in for the Unity engine (UnityEngine.dll): the Android Java bridge. There is no Java VM: every
 // call is recorded in EngineHost.AndroidCalls and logged; the result is the default unless a test set one.
-using System;
-
 namespace UnityEngine
 {
-	public class AndroidJavaObject : IDisposable
+	public class AndroidJavaObject
 	{
 		readonly string className;
 
@@ -41,8 +39,6 @@ namespace UnityEngine
 			if (EngineHost.androidAnswers.ContainsKey(fieldName) || typeof(T) != typeof(AndroidJavaObject)) return Answer<T>(fieldName);
 			return (T)(object)new AndroidJavaObject(className + "." + fieldName);
 		}
-
-		public void Dispose() { }
 	}
 
 	public class AndroidJavaClass : AndroidJavaObject

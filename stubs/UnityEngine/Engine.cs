@@ -18,7 +18,6 @@ namespace UnityEngine
 	public static class EngineHost
 	{
 		public static NetworkReachability Reachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
-		public static SystemLanguage Language { get; set; } = SystemLanguage.English;
 		public static string PersistentDataPath { get; set; } = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "UnityStandIn", "persistent")).FullName;
 		public static List<AndroidCall> AndroidCalls { get; } = new List<AndroidCall>();
 		public static string LoadedLevel { get; internal set; }
@@ -94,7 +93,6 @@ namespace UnityEngine
 			OpenedURL = null;
 			SetScreenSize(480, 800);
 			Reachability = NetworkReachability.ReachableViaLocalAreaNetwork;
-			Language = SystemLanguage.English;
 		}
 	}
 
@@ -155,7 +153,7 @@ namespace UnityEngine
 			}
 		}
 
-		// Awake once, then OnEnable if enabled and the object is still active.
+		// Awake once, then OnEnable if the object is still active.
 		internal static void Wake(Component c)
 		{
 			MonoBehaviour mb = c as MonoBehaviour;
@@ -165,7 +163,7 @@ namespace UnityEngine
 				mb.awoken = true;
 				Send(mb, "Awake", null, false);
 			}
-			if (!mb.onEnableCalled && mb.enabled && !mb.destroyed && Live(mb.go))
+			if (!mb.onEnableCalled && !mb.destroyed && Live(mb.go))
 			{
 				mb.onEnableCalled = true;
 				Send(mb, "OnEnable", null, false);
@@ -207,22 +205,6 @@ namespace UnityEngine
 			}
 			foreach (Transform t in go.tr.children.ToArray())
 				if (t.go.active) Deactivate(t.go);
-		}
-
-		internal static void EnabledChanged(Behaviour b)
-		{
-			MonoBehaviour mb = b as MonoBehaviour;
-			if ((object)mb == null || !mb.awoken || !Live(mb.go)) return;
-			if (mb.enabled && !mb.onEnableCalled)
-			{
-				mb.onEnableCalled = true;
-				Send(mb, "OnEnable", null, false);
-			}
-			else if (!mb.enabled && mb.onEnableCalled)
-			{
-				mb.onEnableCalled = false;
-				Send(mb, "OnDisable", null, false);
-			}
 		}
 
 		static void StopCoroutines(MonoBehaviour mb)
@@ -319,7 +301,7 @@ namespace UnityEngine
 
 		static bool Runs(MonoBehaviour mb)
 		{
-			return !mb.destroyed && mb.enabled && mb.onEnableCalled && Live(mb.go);
+			return !mb.destroyed && mb.onEnableCalled && Live(mb.go);
 		}
 
 		internal static void RunFrame(float deltaTime)
@@ -426,7 +408,6 @@ namespace UnityEngine
 				if (c is Transform || c.destroyed) continue;
 				Component n = (Component)Create(c.GetType());
 				copy.Attach(n);
-				if (c is Behaviour) ((Behaviour)n).enabled = ((Behaviour)c).enabled;
 				map[c] = n;
 			}
 			foreach (Transform t in src.tr.children)

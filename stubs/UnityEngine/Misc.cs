@@ -19,7 +19,6 @@ namespace UnityEngine
 
 	public enum KeyCode
 	{
-		None = 0,
 		Escape = 27
 	}
 
@@ -71,10 +70,9 @@ namespace UnityEngine
 	public static class Application
 	{
 		public static string persistentDataPath { get { return EngineHost.PersistentDataPath; } }
-		public static SystemLanguage systemLanguage { get { return EngineHost.Language; } }
+		public static SystemLanguage systemLanguage { get { return SystemLanguage.English; } }
 		public static NetworkReachability internetReachability { get { return EngineHost.Reachability; } }
 		public static bool isPlaying { get { return true; } }
-		public static string unityVersion { get { return "4.6.0f3"; } }
 		public static void LoadLevel(string name) { EngineHost.LoadedLevel = name; }
 		public static void OpenURL(string url) { EngineHost.OpenedURL = url; }
 	}
@@ -114,46 +112,31 @@ namespace UnityEngine
 
 	public enum CameraClearFlags
 	{
-		Skybox = 1,
-		SolidColor = 2,
-		Depth = 3,
-		Nothing = 4
+		Depth
 	}
 
-	public class Camera : Behaviour
+	public class Camera : Component
 	{
 		public bool isOrthoGraphic;
 		public float orthographicSize = 5f;
 		public int cullingMask = -1;
-		public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
+		public CameraClearFlags clearFlags;
 	}
 
 	// Keeps the clip asked for; nothing is animated.
-	public class Animation : Behaviour
+	public class Animation : Component
 	{
 		public string clip;
-		public string queued;
-		public bool isPlaying;
 
 		public bool Play(string animation)
 		{
 			clip = animation;
-			queued = null;
-			isPlaying = true;
 			return true;
 		}
 
-		public void CrossFadeQueued(string animation)
-		{
-			queued = animation;
-			isPlaying = true;
-		}
+		public void CrossFadeQueued(string animation) { }
 
-		public void Stop()
-		{
-			queued = null;
-			isPlaying = false;
-		}
+		public void Stop() { }
 	}
 
 	public class Rigidbody2D : Component
@@ -165,43 +148,29 @@ namespace UnityEngine
 		public void AddTorque(float torque) { this.torque += torque; }
 	}
 
-	public class Collider2D : Behaviour
+	public class Collider2D : Component
 	{
 	}
 
-	public class HingeJoint2D : Behaviour
+	public class HingeJoint2D : Component
 	{
 		public Vector2 anchor;
 		public Vector2 connectedAnchor;
 	}
 
-	public class GUITexture : Behaviour
-	{
-	}
-
-	public class Texture : Object
+	public class GUITexture : Component
 	{
 	}
 
 	public enum TextureFormat
 	{
-		Alpha8 = 1,
-		RGB24 = 3,
-		RGBA32 = 4,
-		ARGB32 = 5
+		RGB24
 	}
 
-	// Headless: there is no screen to read, so a texture holds its size and nothing to encode.
-	public class Texture2D : Texture
+	// Headless: there is no screen to read, so a texture holds nothing to encode.
+	public class Texture2D : Object
 	{
-		public int width;
-		public int height;
-
-		public Texture2D(int width, int height, TextureFormat format, bool mipmap)
-		{
-			this.width = width;
-			this.height = height;
-		}
+		public Texture2D(int width, int height, TextureFormat format, bool mipmap) { }
 
 		public void ReadPixels(Rect source, int destX, int destY) { }
 
@@ -215,16 +184,12 @@ namespace UnityEngine
 
 	public enum SystemLanguage
 	{
-		Afrikaans, Arabic, Basque, Belarusian, Bulgarian, Catalan, Chinese, Czech, Danish, Dutch, English,
-		Estonian, Faroese, Finnish, French, German, Greek, Hebrew, Hungarian, Icelandic, Indonesian, Italian,
-		Japanese, Korean, Latvian, Lithuanian, Norwegian, Polish, Portuguese, Romanian, Russian, SerboCroatian,
-		Slovak, Slovenian, Spanish, Swedish, Thai, Turkish, Ukrainian, Vietnamese, Unknown
+		English
 	}
 
 	public enum NetworkReachability
 	{
 		NotReachable,
-		ReachableViaCarrierDataNetwork,
 		ReachableViaLocalAreaNetwork
 	}
 
@@ -237,15 +202,6 @@ namespace UnityEngine
 
 	public enum SpriteAlignment
 	{
-		Center,
-		TopLeft,
-		TopCenter,
-		TopRight,
-		LeftCenter,
-		RightCenter,
-		BottomLeft,
-		BottomCenter,
-		BottomRight,
-		Custom
+		BottomCenter
 	}
 }

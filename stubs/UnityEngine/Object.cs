@@ -1,5 +1,5 @@
-// Stand-in for the Unity engine (UnityEngine.dll): Object, GameObject, Component, Transform, Behaviour,
-// MonoBehaviour and ScriptableObject. The lifecycle itself lives in Engine.cs.
+// Stand-in for the Unity engine (UnityEngine.dll): Object, GameObject, Component, Transform, MonoBehaviour
+// and ScriptableObject. The lifecycle itself lives in Engine.cs.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -36,7 +36,6 @@ namespace UnityEngine
 
 		public override bool Equals(object o) { return this == (o as Object); }
 		public override int GetHashCode() { return base.GetHashCode(); }
-		public override string ToString() { return name + " (" + GetType().FullName + ")"; }
 
 		public static Object Instantiate(Object original)
 		{
@@ -48,8 +47,6 @@ namespace UnityEngine
 			return Engine.Clone(original, true, position, rotation);
 		}
 
-		public static void Destroy(Object obj) { Destroy(obj, 0f); }
-
 		public static void Destroy(Object obj, float t)
 		{
 			if (obj) Engine.destroys.Add(new KeyValuePair<Object, float>(obj, Time.time + t));
@@ -59,16 +56,10 @@ namespace UnityEngine
 
 		public static T FindObjectOfType<T>() where T : Object
 		{
-			return (T)FindObjectOfType(typeof(T));
-		}
-
-		public static Object FindObjectOfType(Type type)
-		{
 			foreach (GameObject go in Engine.objects.ToArray())
 			{
 				if (!Engine.Live(go)) continue;
-				if (type == typeof(GameObject)) return go;
-				Component c = go.GetComponent(type);
+				T c = go.GetComponent<T>();
 				if (c != null) return c;
 			}
 			return null;
@@ -120,7 +111,7 @@ namespace UnityEngine
 			return (T)AddComponent(typeof(T));
 		}
 
-		public Component AddComponent(Type type)
+		internal Component AddComponent(Type type)
 		{
 			Component c = (Component)Engine.Create(type);
 			Attach(c);
@@ -133,7 +124,7 @@ namespace UnityEngine
 			return (T)(object)GetComponent(typeof(T));
 		}
 
-		public Component GetComponent(Type type)
+		internal Component GetComponent(Type type)
 		{
 			foreach (Component c in components)
 				if (!c.destroyed && type.IsInstanceOfType(c)) return c;
@@ -244,23 +235,7 @@ namespace UnityEngine
 		public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
 	}
 
-	public class Behaviour : Component
-	{
-		bool enabledValue = true;
-
-		public bool enabled
-		{
-			get { return enabledValue; }
-			set
-			{
-				if (enabledValue == value) return;
-				enabledValue = value;
-				Engine.EnabledChanged(this);
-			}
-		}
-	}
-
-	public class MonoBehaviour : Behaviour
+	public class MonoBehaviour : Component
 	{
 		internal bool awoken;
 		internal bool onEnableCalled;
@@ -306,12 +281,7 @@ namespace UnityEngine
 	{
 		public static T CreateInstance<T>() where T : ScriptableObject
 		{
-			return (T)CreateInstance(typeof(T));
-		}
-
-		public static ScriptableObject CreateInstance(Type type)
-		{
-			ScriptableObject so = (ScriptableObject)Activator.CreateInstance(type, true);
+			T so = (T)Activator.CreateInstance(typeof(T), true);
 			Engine.others.Add(so);
 			Engine.Send(so, "Awake", null, false);
 			Engine.Send(so, "OnEnable", null, false);
@@ -319,11 +289,7 @@ namespace UnityEngine
 		}
 	}
 
-	public class YieldInstruction
-	{
-	}
-
-	public sealed class Coroutine : YieldInstruction
+	public sealed class Coroutine
 	{
 		internal MonoBehaviour owner;
 		internal IEnumerator routine;
@@ -334,14 +300,14 @@ namespace UnityEngine
 		internal int frame;
 	}
 
-	public sealed class WaitForSeconds : YieldInstruction
+	public sealed class WaitForSeconds
 	{
 		internal float seconds;
 
 		public WaitForSeconds(float seconds) { this.seconds = seconds; }
 	}
 
-	public sealed class WaitForEndOfFrame : YieldInstruction
+	public sealed class WaitForEndOfFrame
 	{
 	}
 

@@ -19,7 +19,7 @@ namespace UnityEngine
 	{
 	}
 
-	public class AudioSource : Behaviour
+	public class AudioSource : Component
 	{
 		public static void PlayClipAtPoint(AudioClip clip, Vector3 position)
 		{
@@ -40,8 +40,7 @@ namespace UnityEngine
 			if (cache.TryGetValue(path, out o) && o) return o;
 			string file = Path.Combine(AppContext.BaseDirectory, "Resources", path);
 			string name = Path.GetFileName(path);
-			if (File.Exists(file + ".txt")) o = new TextAsset { text = File.ReadAllText(file + ".txt") };
-			else if (File.Exists(file + ".json")) o = new TextAsset { text = File.ReadAllText(file + ".json") };
+			if (File.Exists(file + ".json")) o = new TextAsset { text = File.ReadAllText(file + ".json") };
 			else if (File.Exists(file + ".wav")) o = new AudioClip();
 			else if (File.Exists(file + ".asset")) o = LoadAsset(file + ".asset", name);
 			else return null;

@@ -1,8 +1,7 @@
 // Stand-in for the Unity engine (UnityEngine.dll): WWW does real HTTP in the background through .NET's
-// HttpClient (a new one per request, so HttpClient.DefaultProxy / HTTP_PROXY apply); WWWForm only stores.
+// HttpClient (a new one per request, so HttpClient.DefaultProxy / HTTP_PROXY apply); WWWForm keeps nothing.
 using System;
 using System.Collections;
-using System.Collections.Generic;
 using System.Net.Http;
 using System.Text;
 using System.Threading;
@@ -61,16 +60,8 @@ namespace UnityEngine
 
 	public class WWWForm
 	{
-		internal readonly List<KeyValuePair<string, object>> fields = new List<KeyValuePair<string, object>>();
+		public void AddField(string fieldName, string value) { }
 
-		public void AddField(string fieldName, string value)
-		{
-			fields.Add(new KeyValuePair<string, object>(fieldName, value));
-		}
-
-		public void AddBinaryData(string fieldName, byte[] contents, string fileName)
-		{
-			fields.Add(new KeyValuePair<string, object>(fieldName, contents));
-		}
+		public void AddBinaryData(string fieldName, byte[] contents, string fileName) { }
 	}
 }
