@@ -18,6 +18,7 @@ namespace UnityEngine
 	public static class EngineHost
 	{
 		public static NetworkReachability Reachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
+		public static SystemLanguage Language { get; set; } = SystemLanguage.English;
 		public static string PersistentDataPath { get; set; } = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "UnityStandIn", "persistent")).FullName;
 		public static List<AndroidCall> AndroidCalls { get; } = new List<AndroidCall>();
 		public static string LoadedLevel { get; internal set; }
@@ -93,6 +94,7 @@ namespace UnityEngine
 			OpenedURL = null;
 			SetScreenSize(480, 800);
 			Reachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+			Language = SystemLanguage.English;
 		}
 	}
 

@@ -70,7 +70,7 @@ namespace UnityEngine
 	public static class Application
 	{
 		public static string persistentDataPath { get { return EngineHost.PersistentDataPath; } }
-		public static SystemLanguage systemLanguage { get { return SystemLanguage.English; } }
+		public static SystemLanguage systemLanguage { get { return EngineHost.Language; } }
 		public static NetworkReachability internetReachability { get { return EngineHost.Reachability; } }
 		public static bool isPlaying { get { return true; } }
 		public static void LoadLevel(string name) { EngineHost.LoadedLevel = name; }
@@ -184,7 +184,7 @@ namespace UnityEngine
 
 	public enum SystemLanguage
 	{
-		English
+		English, German
 	}
 
 	public enum NetworkReachability
