@@ -68,8 +68,8 @@ public class RateHelper : RalroRoSingleton<RateHelper>
 		Instance.UsesCount 			= rateHelper.UsesCount;
 		Instance.UsesPerWeek 		= rateHelper.UsesPerWeek;
 		Instance.EventCount 		= rateHelper.EventCount;
-		string systemLanguage = Languages.ContainsKey(Application.systemLanguage.ToString()) ? Application.systemLanguage.ToString() : SystemLanguage.English.ToString();
-		Instance.currentLocalization = rateHelper.currentLocalization ?? systemLanguage;
+		string systemLanguage = Application.systemLanguage.ToString();
+		Instance.currentLocalization = rateHelper.currentLocalization ?? (Languages.ContainsKey(systemLanguage) ? systemLanguage : SystemLanguage.English.ToString());
 		Instance.DeclinedVersions 	= rateHelper.DeclinedVersions;
 		Instance.RatedVersions 		= rateHelper.RatedVersions;
 	}
