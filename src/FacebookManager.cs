@@ -92,7 +92,10 @@ public class FacebookManager : ScriptableObject
 
 	private void OnLogin(FBResult result)
 	{
-		OnFacebookLogin();
+		if (string.IsNullOrEmpty(result.Error))
+		{
+			OnFacebookLogin();
+		}
 		Callback(result);
 	}
 

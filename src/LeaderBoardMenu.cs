@@ -105,12 +105,12 @@ public class LeaderBoardMenu : RalroRoBehaviour
                 ElemCount++;
                 ++i;
             }
-            // Rows beyond the new table length are hidden rather than destroyed, so a shorter
-            // table leaves no stale names on screen.
-            for (int j = CurrentLeaderBoard.Table.Count; j < Countries.Count; j++ )
-            {
-                Countries[j].SetVisible(false, true);
-            }
+        }
+        // Rows beyond the table length are hidden rather than destroyed, so a shorter or not yet
+        // loaded table leaves no stale names on screen.
+        for (int j = CurrentLeaderBoard.Table.Count; j < Countries.Count; j++ )
+        {
+            Countries[j].SetVisible(false, true);
         }
 
         ScoresPanel["Background"]["Scores"].SpriteManager.SortDrawingOrder();
@@ -242,8 +242,8 @@ public class LeaderBoardMenu : RalroRoBehaviour
     {
         if (Input.GetKeyDown(KeyCode.Escape))
             instance.BackToMainMenu(string.Empty);
-        // Scrolling, the pinned row, tab animation and the connect label all update only while the
-        // current board has rows.
+        // Scrolling and the pinned row update only while the current board has rows; the tab
+        // animation and the connect label always.
         if (CurrentLeaderBoard.IsLoaded && CurrentLeaderBoard.Table.Count > 0)
         {
             if (Input.GetMouseButtonDown(0))
@@ -273,24 +273,23 @@ public class LeaderBoardMenu : RalroRoBehaviour
                 ScoresPanel["Background"]["MyScore"].transform.position = MyScoreStartPos;
             else
                 ScoresPanel["Background"]["MyScore"].transform.position = ScoresPanel["Background"]["Scores"].transform.position + MyScoreDiff;
+        }
 
-            GlobeTransform.position = Vector3.Lerp(GlobeTransform.position, CurrentGlobalTargetPos, Time.deltaTime * 5);
-            FriendsTransform.position = Vector3.Lerp(FriendsTransform.position, CurrentFriendsTargetPos, Time.deltaTime * 5);
-            
-            
-            if (FB.IsLoggedIn)
-            {
-                ScoresPanel["Background"]["FrontLayer"]["BottomTop"]["Friends"]["Friends_Label"].SetText("Friends");
-                ScoresPanel["Background"]["FrontLayer"]["BottomTop"]["Invite"].SetVisible(true, false);
-                ScoresPanel["Background"]["FrontLayer"]["BottomTop"]["Invite"]["Invite_Label"].SetVisible(true, false);
-            }
-            else
-            {
-                ScoresPanel["Background"]["FrontLayer"]["BottomTop"]["Friends"]["Friends_Label"].SetText("Connect");
-                ScoresPanel["Background"]["FrontLayer"]["BottomTop"]["Invite"].SetVisible(false, false);
-                ScoresPanel["Background"]["FrontLayer"]["BottomTop"]["Invite"]["Invite_Label"].SetVisible(false, false);
-            }
-
+        GlobeTransform.position = Vector3.Lerp(GlobeTransform.position, CurrentGlobalTargetPos, Time.deltaTime * 5);
+        FriendsTransform.position = Vector3.Lerp(FriendsTransform.position, CurrentFriendsTargetPos, Time.deltaTime * 5);
+        
+        
+        if (FB.IsLoggedIn)
+        {
+            ScoresPanel["Background"]["FrontLayer"]["BottomTop"]["Friends"]["Friends_Label"].SetText("Friends");
+            ScoresPanel["Background"]["FrontLayer"]["BottomTop"]["Invite"].SetVisible(true, false);
+            ScoresPanel["Background"]["FrontLayer"]["BottomTop"]["Invite"]["Invite_Label"].SetVisible(true, false);
+        }
+        else
+        {
+            ScoresPanel["Background"]["FrontLayer"]["BottomTop"]["Friends"]["Friends_Label"].SetText("Connect");
+            ScoresPanel["Background"]["FrontLayer"]["BottomTop"]["Invite"].SetVisible(false, false);
+            ScoresPanel["Background"]["FrontLayer"]["BottomTop"]["Invite"]["Invite_Label"].SetVisible(false, false);
         }
     }
 
@@ -321,8 +320,13 @@ public class LeaderBoardMenu : RalroRoBehaviour
 
         Dictionary<string, object> dict = Json.Deserialize (result.Text) as Dictionary<string, object>;
         Debug.Log("Users received:\n" + result.Text);
-        // Expects the Graph API response shape {"data":[{"user":{"name","id"},"score"}]}; any
-        // other shape throws here.
+        // Expects the Graph API response shape {"data":[{"user":{"name","id"},"score"}]}; an
+        // answer without data (an error) falls back to the global tab, as a cancelled load does.
+        if (dict == null || !dict.ContainsKey("data"))
+        {
+            OnFriendsCancelled(false);
+            return;
+        }
         List<object> scoresList = (List<object>)dict ["data"];
         FriendsLeaderBoard.Table.Clear();
         FriendsLeaderBoard.IsLoaded = true;

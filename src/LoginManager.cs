@@ -29,9 +29,8 @@ public static class LoginManager
 
     public static string GetUserId()
     {
-        // The id is cached after the first non-empty read, so a later login as another user keeps
-        // the old id.
-        if (string.IsNullOrEmpty(userid))
+        // The id is cached and taken again when Facebook reports another user.
+        if (userid != FB.UserId)
         {
             userid = FB.UserId;
         }

@@ -49,7 +49,7 @@ public static class NetworkManager
         }
 
         /// <summary>
-        /// Sets the flag so WaitTillFinish and ProcessGETRequest treat a cancelled request as
+        /// Sets the flag so WaitTillFinish and the Process methods treat a cancelled request as
         /// finished and failed.
         /// </summary>
         public void Dispose()
@@ -79,7 +79,7 @@ public static class NetworkManager
 			Debug.Log(string.Format("POST: {0}, date: {1},\n content: {2}", url, date, content));
 
         // Content is encrypted before UTF-8 encoding when encrypt is set; the key is url + date,
-        // so two POSTs with the same key would throw on Add.
+        // and the routines wait until no POST with the same key is in flight.
         Requests.Add(url + date, new DisposableWWW(url, Encoding.UTF8.GetBytes(encrypt ? CryptoHelper.Encrypt(content) : content), baseHeader));
     }
 
@@ -105,6 +105,7 @@ public static class NetworkManager
         {
 			if (LogManager.Enabled(LogManager.LogType.Network))
                 Debug.Log(string.Format("GET Failed: {0}, error message: {1}", url, Requests[url].www.error));
+            Requests[url].Dispose();
             Requests.Remove(url);
             if (error != null)
                 error();
@@ -120,10 +121,11 @@ public static class NetworkManager
 
     private static void ProcessPOSTRequest(string url, Action success, Action error, string date)
     {
-        if (!Requests[url + date].www.isDone || !string.IsNullOrEmpty(Requests[url + date].www.error))
+        if (Requests[url + date].disposed || !Requests[url + date].www.isDone || !string.IsNullOrEmpty(Requests[url + date].www.error))
         {
 			if (LogManager.Enabled(LogManager.LogType.Network))
                 Debug.Log(string.Format("POST Failed: {0}, date: {1},\n error: {2} \n ERROR END", url, date, Requests[url + date].www.error));
+            Requests[url + date].Dispose();
             Requests.Remove(url + date);
 
             if (error != null)
@@ -152,10 +154,9 @@ public static class NetworkManager
 
     private static IEnumerator GETRoutine(string url, OnResult result)
     {
-        // A GET already in flight for the same URL is ignored, and that second caller's callback
-        // never runs.
-        if (Requests.ContainsKey(url))
-            yield break;
+        // A GET already in flight for the same URL is waited for, then this one is sent.
+        while (Requests.ContainsKey(url))
+            yield return null;
         InitializeGETRequest(url);
         yield return CoroutineHandler.Instance.StartCoroutine(WaitTillFinish(Requests[url]));
 
@@ -180,8 +181,8 @@ public static class NetworkManager
 
     private static IEnumerator GETRoutine(string url, OnHolderResult result, params object[] holder)
     {
-        if (Requests.ContainsKey(url))
-            yield break;
+        while (Requests.ContainsKey(url))
+            yield return null;
         InitializeGETRequest(url);
         yield return CoroutineHandler.Instance.StartCoroutine(WaitTillFinish(Requests[url]));
 
@@ -235,11 +236,13 @@ public static class NetworkManager
         if (!needresponse)
         {
             // Fire-and-forget POSTs get a time plus counter suffix so repeats to one URL get
-            // distinct keys; POSTs that need a response share the bare URL key.
+            // distinct keys; POSTs that need a response share the bare URL key, one at a time.
             date = DateHelper.GetRealTime() + counter;
             ++counter;
         }
 
+        while (Requests.ContainsKey(url + date))
+            yield return null;
         InitializePOSTRequest(url, content, date, encrypt);
         yield return CoroutineHandler.Instance.StartCoroutine(WaitTillFinish(Requests[url + date]));
 
@@ -253,7 +256,7 @@ public static class NetworkManager
             CoroutineHandler.Instance.StartCoroutine(POSTRoutine(url, content, needresponse));
     }
 
-    private static IEnumerator POSTRoutine(string url, string content, Action success, bool needresponse = false, bool encrypt = true)
+    private static IEnumerator POSTRoutine(string url, string content, Action success, Action error, bool needresponse = false, bool encrypt = true)
     {
         string date = string.Empty;
         if (!needresponse)
@@ -262,6 +265,8 @@ public static class NetworkManager
             ++counter;
         }
 
+        while (Requests.ContainsKey(url + date))
+            yield return null;
         InitializePOSTRequest(url, content, date, encrypt);
         yield return CoroutineHandler.Instance.StartCoroutine(WaitTillFinish(Requests[url + date]));
 
@@ -271,13 +276,13 @@ public static class NetworkManager
             GetResult(url + date);
             success();
         },
-        null, date);
+        error, date);
     }
 
     public static void POST(string url, string content, Action success, Action error, bool needresponse = false)
     {
         if (IsInternetAvailable())
-            CoroutineHandler.Instance.StartCoroutine(POSTRoutine(url, content, success, needresponse));
+            CoroutineHandler.Instance.StartCoroutine(POSTRoutine(url, content, success, error, needresponse));
         else
             error();
     }
@@ -291,6 +296,8 @@ public static class NetworkManager
             ++counter;
         }
 
+        while (Requests.ContainsKey(url + date))
+            yield return null;
         InitializePOSTRequest(url, content, date, encrypt);
         yield return CoroutineHandler.Instance.StartCoroutine(WaitTillFinish(Requests[url + date]));
 
@@ -321,6 +328,8 @@ public static class NetworkManager
             ++counter;
         }
 
+        while (Requests.ContainsKey(url + date))
+            yield return null;
         InitializePOSTRequest(url, content, date, encrypt);
         yield return CoroutineHandler.Instance.StartCoroutine(WaitTillFinish(Requests[url + date]));
 

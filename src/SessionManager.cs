@@ -103,18 +103,16 @@ public static class SessionManager {
         for(int i = 0; i < History.Sessions.Count; i++) {			
             if(History.Sessions[i].Synced) continue;
 
-			NetworkManager.POST(GetSessionUrl(), History.Sessions[i].ToJson(), false);
-
-            // Marked synced once POST returns; the next Synchronize removes it.
-            History.Sessions[i].Synced = true;
+            // Marked synced once the server has it; the next Synchronize removes it.
+            Session session = History.Sessions[i];
+			NetworkManager.POST(GetSessionUrl(), session.ToJson(), () => session.Synced = true, null);
 		}
         
         for(int i = 0; i < History.SessionInfos.Count; i++) {            
             if(History.SessionInfos[i].Synced) continue;
 
-            NetworkManager.POST(GetSessionInfoUrl(), History.SessionInfos[i].ToJson(), false);
-
-            History.SessionInfos[i].Synced = true;
+            SessionInfo info = History.SessionInfos[i];
+            NetworkManager.POST(GetSessionInfoUrl(), info.ToJson(), () => info.Synced = true, null);
         }
 
         // User info is sent once; SessionUserInfoSent then keeps StartSession from replacing it.

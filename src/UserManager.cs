@@ -24,13 +24,17 @@ public static class UserManager
     }
     
     /// <summary>
-    /// On failure neither callback runs. holder must carry the logged-in callback then the error
-    /// callback, in the order Authenticate passes them.
+    /// A failed request calls the error callback with no user. holder must carry the logged-in
+    /// callback then the error callback, in the order Authenticate passes them.
     /// </summary>
     public static void OnAuthenticateResult( bool success, WWW result, params object[] holder )
     {
         if( !success )
         {
+            if( holder[1] != null )
+            {
+                ( (OnLoginResult)holder[1] )( null );
+            }
             return;
         }
         
@@ -112,17 +116,25 @@ public static class UserManager
 	
 	public static void UpdateFacebookInfo( User user, OnUpdateResult success = null, OnUpdateResult error = null )
     {	        
-        NetworkManager.POST( string.Format( URLHelper.BaseGamesURLWithBundle + "/crud.php?operation=UpdateFacebookInfo" ), user.ToJson(), UpdateFacebookInfoHandler, false );
+        NetworkManager.POST( string.Format( URLHelper.BaseGamesURLWithBundle + "/crud.php?operation=UpdateFacebookInfo" ), user.ToJson(), UpdateFacebookInfoHandler, success, error );
     }
 	
-	public static void UpdateFacebookInfoHandler( bool success, WWW result )
+	/// <summary>
+	/// holder carries the success then the error callback, in the order UpdateFacebookInfo passes
+	/// them; a failed request or a reply with neither code leaves the stored user as it is.
+	/// </summary>
+	public static void UpdateFacebookInfoHandler( bool success, WWW result, params object[] holder )
     {
-        if( !success )
+		UpdateInfo updateInfo = success ? CryptoHelper.Decrypt( result.text ).FromJsonString<UpdateInfo>() : null;
+		
+        if( updateInfo == null || ( updateInfo.Code != UpdateInfo.CODE_SUCCESS && updateInfo.Code != UpdateInfo.CODE_MULTIPLE ) )
         {
+            if( holder[1] != null )
+            {
+                ( (OnUpdateResult)holder[1] )( updateInfo );
+            }
             return;
         }
-		
-		UpdateInfo updateInfo = CryptoHelper.Decrypt( result.text ).FromJsonString<UpdateInfo>();
 		
 		// The server id from the reply replaces the local ID and is saved, which changes the
 		// result of later Login checks.
@@ -135,5 +147,10 @@ public static class UserManager
 		}
 		
 		OnUpdateFacebook( updateInfo );
+		
+		if( holder[0] != null )
+		{
+			( (OnUpdateResult)holder[0] )( updateInfo );
+		}
 	}
 }

@@ -1,5 +1,12 @@
 using System.Collections.Generic;
+using System.IO;
+using System.Net;
+using System.Net.Http;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading.Tasks;
 using RalroRo.Extensions;
+using RalroRo.Helpers;
 using UnityEngine;
 using Xunit;
 
@@ -16,6 +23,34 @@ public class AccountTests
     private static bool Idle()
     {
         return World.Until(() => NetworkManager.Requests.Count == 0);
+    }
+
+    /// <summary>
+    /// A server that the game's requests reach next, answering the first one with the reply,
+    /// encrypted as crud.php's replies are.
+    /// </summary>
+    private static TcpListener Answering(string reply)
+    {
+        byte[] body = Encoding.UTF8.GetBytes(CryptoHelper.Encrypt(reply));
+        TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        HttpClient.DefaultProxy = new WebProxy("http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port);
+        Task.Run(() =>
+        {
+            using (TcpClient client = listener.AcceptTcpClient())
+            using (StreamReader reader = new StreamReader(client.GetStream()))
+            {
+                int length = 0;
+                for (string line = reader.ReadLine(); line != string.Empty; line = reader.ReadLine())
+                    if (line.StartsWith("Content-Length:"))
+                        length = int.Parse(line.Substring(15));
+                reader.ReadBlock(new char[length], 0, length);
+                byte[] head = Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Length: " + body.Length + "\r\nConnection: close\r\n\r\n");
+                client.GetStream().Write(head, 0, head.Length);
+                client.GetStream().Write(body, 0, body.Length);
+            }
+        });
+        return listener;
     }
 
     [Fact]
@@ -46,6 +81,25 @@ public class AccountTests
         Assert.Equal(user.ID, StorageManager.Data<User>().ID);
         Assert.True(LoginManager.IsLoggedIn);
         Assert.Equal("fb1", LoginManager.UserId);
+
+        // Another Facebook account signs in on this device: its id is the one used.
+        FB.HostReset();
+        FB.HostUserId = "fb2";
+        FacebookManager.Login();
+        Assert.True(World.Until(() => StorageManager.Data<User>().FBID == "fb2") && Idle());
+        Assert.Equal("fb2", LoginManager.UserId);
+
+        // A reply with neither code keeps the stored ID and reaches the error callback.
+        List<UpdateInfo> ok = new List<UpdateInfo>(), failed = new List<UpdateInfo>();
+        using (TcpListener answering = Answering("{\"Code\":0,\"ServerID\":0}"))
+        {
+            UserManager.UpdateFacebookInfo(StorageManager.Data<User>(), ok.Add, failed.Add);
+            Assert.True(World.Until(() => failed.Count > 0));
+        }
+        World.Server();
+        Assert.Empty(ok);
+        Assert.Equal(0, failed[0].Code);
+        Assert.Equal(user.ID, StorageManager.Data<User>().ID);
     }
 
     [Fact]
@@ -60,6 +114,12 @@ public class AccountTests
         Assert.Equal(-1, failed[0].ID);
         Assert.Equal(-1, StorageManager.Data<User>().ID);
         Assert.Empty(server.Posted("UserInfo"));
+
+        // No connection: the error callback, with no user.
+        EngineHost.Reachability = NetworkReachability.NotReachable;
+        UserManager.Authenticate(new User(), ok.Add, failed.Add);
+        Assert.Equal(2, failed.Count);
+        Assert.Null(failed[1]);
     }
 
     [Fact]

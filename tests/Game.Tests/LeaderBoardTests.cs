@@ -4,6 +4,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
+using System.Reflection;
 using RalroRo.Extensions;
 using RalroRo.Helpers;
 using RalroRo.Settings.Component;
@@ -150,6 +151,12 @@ public class LeaderBoardTests
         Assert.Equal("Player 129", Text(rows[0]["Name"]));
         Assert.True(Shown(rows[3]) && Shown(rows[3]["Name"]));
         Assert.Equal("Total Users: 31", Text(Board["FrontLayer"]["BottomBottom"]["TotalUsers"]));
+
+        // An error answer to the friends' scores falls back to the global board.
+        World.Click(Board["FrontLayer"]["BottomTop"]["Friends"]);
+        Assert.Equal("Ann", Text(rows[0]["Name"]));
+        typeof(LeaderBoardMenu).GetMethod("OnFriendsReceived", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Scene.LeaderBoard, new object[] { new FBResult("{\"error\":{\"message\":\"expired\"}}", "expired") });
+        Assert.Equal("Player 129", Text(rows[0]["Name"]));
     }
 
     [Fact]

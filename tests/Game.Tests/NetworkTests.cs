@@ -25,9 +25,13 @@ public class NetworkTests
         NetworkManager.POST(Crud + "UserInfo", "{\"Type\":3}", (ok, www) => got.Add("post " + ok + " " + CryptoHelper.Decrypt(www.text)));
         NetworkManager.POST(Crud + "SessionUserInfo", "{\"Type\":4}", (ok, www, h) => got.Add("holder " + ok + " " + h[0]), true, "b");
         NetworkManager.POST(Crud + "Missing", "{}", (ok, www, h) => got.Add("missing " + ok + " " + h[0]), "c");
-        Assert.True(World.Until(() => got.Count == 6 && NetworkManager.Requests.Count == 0));
+        NetworkManager.POST(Crud + "Missing", "{}", () => got.Add("missing action"), () => got.Add("missing action error"));
+        // Two POSTs that need a response to one URL: the second is sent once the first is answered.
+        NetworkManager.POST(Crud + "GetBestScore", "{}", (ok, www) => got.Add("best " + ok), true);
+        NetworkManager.POST(Crud + "GetBestScore", "{}", (ok, www) => got.Add("best " + ok), true);
+        Assert.True(World.Until(() => got.Count == 9 && NetworkManager.Requests.Count == 0));
         got.Sort();
-        Assert.Equal(new[] { "action", "get True Player 1", "holder True b", "missing False a", "missing False c", "post True {}" }, got);
+        Assert.Equal(new[] { "action", "best True", "best True", "get True Player 1", "holder True b", "missing action error", "missing False a", "missing False c", "post True {}" }, got);
         Assert.Equal(new[] { "{\"Type\":1}" }, server.Posted("Session"));
         Assert.Equal(new[] { "{\"Type\":2}" }, server.Posted("SessionInfo"));
         Assert.Equal(new[] { "{\"Type\":3}" }, server.Posted("UserInfo"));
