@@ -37,6 +37,12 @@ public class AD : MonoBehaviour
 		AdMob.ReceivedAd 					+= this.GoogleReceivedAd;
 		AdMob.FailedToReceiveAd				+= this.FailedToReceiveGoogleAd;
 	}
+
+	void OnDestroy()
+	{
+		AdMob.ReceivedAd 					-= this.GoogleReceivedAd;
+		AdMob.FailedToReceiveAd				-= this.FailedToReceiveGoogleAd;
+	}
 	
 	
 	public string AdmobId

@@ -97,14 +97,14 @@ public class CyriTiaGUILabel : CyriTiaGUIBase {
 			}
 			return;
 		}
-		// A single line is cut to LineWidth-3 characters plus "...", so it stays LineWidth
-		// characters long. With LineWidth 10, "Hello, world!" becomes "Hello, ..." (7 characters
-		// plus 3 dots).
-		if (LineWidth > 0 && Text.Length > (LineWidth-3)) {
+		// A single line longer than LineWidth is cut to LineWidth-3 characters plus "...", so it
+		// stays LineWidth characters long (below 3, only the dots that fit). With LineWidth 10,
+		// "Hello, world!" becomes "Hello, ..." (7 characters plus 3 dots).
+		if (LineWidth > 0 && Text.Length > LineWidth) {
 			if (MultiLine) {
 				newstring = newstring.Wrap(LineWidth);
 			} else {
-				newstring = Text.Substring(0,LineWidth-3)+"...";
+				newstring = LineWidth < 3 ? "...".Substring(0,LineWidth) : Text.Substring(0,LineWidth-3)+"...";
 			}
 		}
 		
@@ -188,7 +188,7 @@ public class CyriTiaGUILabel : CyriTiaGUIBase {
 							Vector2 pxCoords = new Vector2(rects[textcount][j].x, rects[textcount][j].y);
 							Vector2 PxDimensions = new Vector2(rects[textcount][j].width, rects[textcount][j].height);
 							Sprites[elementcount].lowerLeftUV = SpriteManager.PixelCoordToUVCoord(pxCoords);
-							Sprites[elementcount].uvDimensions = SpriteManager.PixelCoordToUVCoord(PxDimensions);
+							Sprites[elementcount].uvDimensions = SpriteManager.PixelSpaceToUVSpace(PxDimensions);
 						
 							Sprites[elementcount].offset = Vector3.zero.SetX(offset[textcount].x+FontSize/10).SetY(offset[textcount].y-FontSize/10);
 							Sprites[elementcount].SetSizeXY((rects [textcount] [j].width / rects [textcount] [j].height) * FontSize, FontSize);

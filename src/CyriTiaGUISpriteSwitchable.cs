@@ -12,6 +12,7 @@ public class CyriTiaGUISpriteSwitchable : CyriTiaGUISprite {
 	public string OffSprite;
 
 	public override void Switch(bool on) {
+		On = on;
 		if (on) {
 			SetTexture(SpriteName);
 		} else {

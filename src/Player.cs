@@ -119,6 +119,8 @@ public class Player : RalroRoBehaviour
     {
         instance.IsAlive = false;
         instance.CancelInvoke(BlinkMethodName);
+        instance.StopCoroutine("Blink");
+        instance.Blinking = false;
         instance.AnimController.Stop();
         instance.Eye.transform.position = instance.ClosedEye.transform.position;
         // Stores the respawn spot at the same x with a fixed height of 0.86.

@@ -83,24 +83,25 @@ public class PopUpWindow : RalroRoSingleton<PopUpWindow>
 	void OnButtonOK(string name)
 	{
 		// Throws if no window is queued when the button is hit.
-		if (Windows.Last().callback != null) 
+		Window window = Windows.Last();
+		// Hidden before the callback runs, so a window shown from it stays shown.
+		Hide(window);
+		if (window.callback != null) 
 		{
-			// The callback runs before Hide, so a window shown from it is hidden immediately
-			// after.
-			Windows.Last().callback (true);
+			window.callback (true);
 		}
-		Hide();
 	}
 
 	void OnButtonCancel(string name)
 	{
 		Debug.Log ("click");
 
-		if (Windows.Last().callback != null) 
+		Window window = Windows.Last();
+		Hide(window);
+		if (window.callback != null) 
 		{
-			Windows.Last().callback (false);
+			window.callback (false);
 		}
-		Hide();
 	}
 
 	void OnClick(CyriTiaGUIPanel p, Vector2 mousePos)

@@ -141,6 +141,13 @@ public class GuiTests
         best.LineWidth = 10;
         best.SetText("Hello, world!");
         Assert.Equal("Hello, ...", new string(Shown(best).Select(s => (char)(32 + Math.Round(s.lowerLeftUV.x * 51.2f) + 48 * Math.Round(s.lowerLeftUV.y * 32f - 21.875f))).ToArray()));
+        // Text that fits is not cut; a line too narrow for the dots keeps those that fit.
+        best.SetText("Hello, wo");
+        Assert.Equal(9, Shown(best).Count);
+        best.LineWidth = 2;
+        best.SetText("Hello");
+        Assert.Equal(2, Shown(best).Count);
+        best.LineWidth = 10;
         best.MultiLine = true;
         best.SetText("Hello, world");
         Assert.Equal(new[] { 0f, -28f }, Shown(best).Select(s => s.offset.y).Distinct());
@@ -253,6 +260,14 @@ public class GuiTests
         World.Click(Popup("OK"));
         Assert.Null(answer);
         Assert.False(PopUpWindow.instance.gameObject.activeSelf);
+
+        // A window shown from an answer is shown and answered next.
+        PopUpWindow.Show(new PopUpWindow.Window("A", "A", true, true, b => PopUpWindow.Show(new PopUpWindow.Window("C", "C", true, true, c => answer = c))));
+        World.Click(Popup("OK"));
+        Assert.True(PopUpWindow.instance.gameObject.activeSelf);
+        Assert.Equal("C", ((CyriTiaGUILabel)Popup("Title")).Text);
+        World.Click(Popup("OK"));
+        Assert.True(answer);
     }
 
     [Fact]
