@@ -75,7 +75,7 @@ public class LanguageManager : DataManager
    
         if (Languages.Count == 0)
         {
-            SelectedLanguage = Directory.GetFiles(FileLocation).Any(item => item.Contains(systemLanguage)) == false 
+            SelectedLanguage = Directory.GetFiles(FileLocation).Select(Path.GetFileName).Contains(systemLanguage) == false 
                 ? ((TextAsset) Resources.Load("DefaultLanguage/English")).text.FromJsonString<Language>()
                 : (FileLocation + "/" + systemLanguage).FromJson<Language>();
             CreateDictionary(SelectedLanguage);
@@ -83,27 +83,12 @@ public class LanguageManager : DataManager
         }
     }
 
+    /// <summary>
+    /// Requests the language list; the language is chosen when the list arrives.
+    /// </summary>
     public static void SpoofLanguage()
     {
         LoadLanguages();
-
-        string systemLanguage = null;
-
-        if (Languages.Contains(Application.systemLanguage.ToString()))
-        {
-            systemLanguage = Application.systemLanguage.ToString();
-        }
-        else
-        {
-            systemLanguage = SystemLanguage.English.ToString();
-        }
-
-        Debug.Log("loadlanguage");
-        LoadLanguage(systemLanguage);
-
-        CheckForUpdates(systemLanguage);
-
-		Debug.Log("Language loaded: " + systemLanguage);
     }
 
     public static void CheckForUpdates(string key)
@@ -168,23 +153,30 @@ public class LanguageManager : DataManager
         if (NetworkManager.IsInternetAvailable())
         {
             Debug.Log("checkinternetconnections");
-            if (Directory.GetFiles(FileLocation).Any(item => item.Contains(key)) == false)
+            if (Directory.GetFiles(FileLocation).Select(Path.GetFileName).Contains(key) == false)
             {
                 NetworkManager.GET(DownloadLanguageURL(key), OnLanguageResult, key);
+            }
+            else
+            {
+                SelectedLanguage = (FileLocation + "/" + key).FromJson<Language>();
+                CreateDictionary(SelectedLanguage);
             }
             Debug.Log("fromxml");
         }
         else 
         {
             Language language;
-            if (Directory.GetFiles(FileLocation).Any(item => item.Contains(key)))
+            if (Directory.GetFiles(FileLocation).Select(Path.GetFileName).Contains(key))
             {
                 language = (FileLocation + "/" + key).FromJson<Language>();
                 Debug.Log("fromxml2");
             }
             else
             {
-                language = (FileLocation + "/" + SystemLanguage.English.ToString()).FromJson<Language>();
+                language = Directory.GetFiles(FileLocation).Select(Path.GetFileName).Contains(SystemLanguage.English.ToString()) == false
+                    ? ((TextAsset) Resources.Load("DefaultLanguage/English")).text.FromJsonString<Language>()
+                    : (FileLocation + "/" + SystemLanguage.English.ToString()).FromJson<Language>();
                 Debug.Log("fromxml3");
             }
             CreateDictionary(language);
@@ -199,6 +191,7 @@ public class LanguageManager : DataManager
 
     private static void OnLanguagesLoaded(bool success, WWW result)
     {
+        Languages.Clear();
         if (success)
         {
             Languages.AddRange(result.text.Split(new[] {"\n"}, System.StringSplitOptions.RemoveEmptyEntries));
@@ -207,6 +200,24 @@ public class LanguageManager : DataManager
         {
             Languages.AddRange(Directory.GetFiles(FileLocation).Select(Path.GetFileName));
         }
+
+        string systemLanguage = null;
+
+        if (Languages.Contains(Application.systemLanguage.ToString()))
+        {
+            systemLanguage = Application.systemLanguage.ToString();
+        }
+        else
+        {
+            systemLanguage = SystemLanguage.English.ToString();
+        }
+
+        Debug.Log("loadlanguage");
+        LoadLanguage(systemLanguage);
+
+        CheckForUpdates(systemLanguage);
+
+		Debug.Log("Language loaded: " + systemLanguage);
     }
 
     private static void CreateDictionary(Language language)
