@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using RalroRo.Extensions;
@@ -159,7 +160,7 @@ public class GameSettingsManager : DataManager
                 default:
                 {
                     float floatvalue;
-                    if (float.TryParse(e.Value, out floatvalue))
+                    if (float.TryParse(e.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out floatvalue))
                     {
                         gameSettingsElementsFloat.Add(e.Key, floatvalue);
                         if (floatvalue % 1 == 0) gameSettingsElementsInt.Add(e.Key, (int)floatvalue);
