@@ -156,7 +156,7 @@ public class RateHelper : RalroRoSingleton<RateHelper>
 		verboseLogging				= false;
 		
 		//turn on preview mode while testing
-		previewMode 				= true;
+		previewMode 				= Debug.isDebugBuild;
 		
 		CheckForConnection();
 	}

@@ -19,6 +19,8 @@ namespace UnityEngine
 	{
 		public static NetworkReachability Reachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
 		public static SystemLanguage Language { get; set; } = SystemLanguage.English;
+		// A development build, as Unity's editor runs; false for a release build.
+		public static bool DebugBuild { get; set; } = true;
 		public static string PersistentDataPath { get; set; } = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "UnityStandIn", "persistent")).FullName;
 		public static List<AndroidCall> AndroidCalls { get; } = new List<AndroidCall>();
 		public static string LoadedLevel { get; internal set; }
@@ -95,6 +97,7 @@ namespace UnityEngine
 			SetScreenSize(480, 800);
 			Reachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 			Language = SystemLanguage.English;
+			DebugBuild = true;
 		}
 	}
 

@@ -65,6 +65,7 @@ namespace UnityEngine
 	{
 		public static void Log(object message) { Console.Out.WriteLine(message); }
 		public static void LogError(object message) { Console.Out.WriteLine("Error: " + message); }
+		public static bool isDebugBuild { get { return EngineHost.DebugBuild; } }
 	}
 
 	public static class Application
