@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using RalroRo.Extensions;
 using UnityEngine;
@@ -74,6 +75,36 @@ public class DataTests
     }
 
     [Fact]
+    public void Languages_OfflineWithoutKeptEnglishUsesBuiltIn()
+    {
+        World.Reset();
+        EngineHost.Reachability = NetworkReachability.NotReachable;
+        Assert.Equal("Play", LanguageManager.Get("Play"));
+
+        // Only file names count, not a data folder whose path holds a language's name.
+        NewRun();
+        EngineHost.PersistentDataPath = Directory.CreateDirectory(Path.Combine(Application.persistentDataPath, "English")).FullName;
+        Keep("German", "10", "Spielen");
+        Assert.Equal("Play", LanguageManager.Get("Play"));
+    }
+
+    [Fact]
+    public void Languages_SystemLanguageChosenWhenListArrives()
+    {
+        World.Server();
+        World.Reset();
+        EngineHost.Language = SystemLanguage.German;
+        LanguageManager.Get("Play");
+        Assert.True(World.Until(() => LanguageManager.Get("Play") == "Spielen" && NetworkManager.Requests.Count == 0, 5f));
+
+        // The next start, with an English copy kept as well.
+        NewRun();
+        Keep("English", "10", "Play");
+        Assert.Equal("Play", LanguageManager.Get("Play"));
+        Assert.True(World.Until(() => LanguageManager.Get("Play") == "Spielen" && NetworkManager.Requests.Count == 0, 5f));
+    }
+
+    [Fact]
     public void Job18_GameSettings()
     {
         World.Server();
@@ -102,5 +133,22 @@ public class DataTests
         Assert.Throws<KeyNotFoundException>(() => GameSettingsManager.GetString("ShowTutorial"));
         World.Frames(3);
         Assert.Equal(2.5f, GameSettingsManager.GetFloat("ScrollSpeed"));
+    }
+
+    [Fact]
+    public void GameSettings_DottedValuesUnderCommaCulture()
+    {
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            World.Reset();
+            EngineHost.Reachability = NetworkReachability.NotReachable;
+            Assert.Equal(2.5f, GameSettingsManager.GetFloat("ScrollSpeed"));
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
     }
 }

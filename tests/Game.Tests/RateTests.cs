@@ -103,4 +103,18 @@ public class RateTests
         Assert.Equal("English", RateHelper.Instance.currentLocalization);
         Assert.Equal("Rate this game", RateHelper.Instance.Title);
     }
+
+    [Fact]
+    public void Rate_ReleaseBuildAppliesTheRules()
+    {
+        World.Reset();
+        EngineHost.DebugBuild = false;
+        global::Scene.Build();
+        World.Frames(16);
+        Assert.False(PopUpWindow.instance.gameObject.activeSelf);
+        RateHelper h = RateHelper.Instance;
+        h.UsesCount = 10;
+        h.FirstUsedTime = DateTime.Now.AddDays(-11).ToOADate();
+        Assert.True(h.ShouldPromptForRating());
+    }
 }
