@@ -111,7 +111,7 @@ public class RateTests
         EngineHost.DebugBuild = false;
         global::Scene.Build();
         World.Frames(16);
-        Assert.False(PopUpWindow.instance.gameObject.activeSelf);
+        Assert.Empty((IList)World.Get(typeof(PopUpWindow), "Windows"));
         RateHelper h = RateHelper.Instance;
         h.UsesCount = 10;
         h.FirstUsedTime = DateTime.Now.AddDays(-11).ToOADate();
