@@ -52,9 +52,7 @@ public class AD : MonoBehaviour
 			// Read once from the Android platform settings asset, then cached.
 			if (admobId == null) 
 			{
-				string path 					= string.Empty;
-				path							= "PlatformSettingsAsset_Android";
-				RalroRo.Settings.Platform.PlatformSettings settings	= Resources.Load(path) as RalroRo.Settings.Platform.PlatformSettings;
+				RalroRo.Settings.Platform.PlatformSettings settings	= Resources.Load(RalroRo.Settings.Platform.PlatformSettings.PlatformSettingsAssetNameAndroid) as RalroRo.Settings.Platform.PlatformSettings;
 				admobId = settings.Target.AdMobId;
 			}
 			return admobId;	
@@ -87,7 +85,7 @@ public class AD : MonoBehaviour
 		{
 			// Only layout value 0 (Top or TopLeft) puts the banner at the top. Every other layout,
 			// Manual included, puts it at the bottom.
-			AdMob.CreateBannerView(AdmobId, AdMob.SmartBanner, (int)Layout == 0);
+			AdMob.CreateBannerView(AdmobId, AdMob.SmartBanner, Layout == LayoutEnum.Top);
 			print("Creating Google Ad");
 		}
 		print("Requesting Google Ad");
@@ -104,12 +102,12 @@ public class AD : MonoBehaviour
 		print("Google Ad Received");
 	}
 
-	void FailedToReceiveGoogleAd(string str)
+	void FailedToReceiveGoogleAd(string message)
 	{
 		// StartGoogleAd is invoked by name, so renaming it silently stops the retry. Failed loads
 		// retry every 5 seconds with no limit.
-		Invoke("StartGoogleAd", 5);
-		print("Failed to receive Google Ad " + str);
+		Invoke("StartGoogleAd", AdMob.RepeatTime);
+		print("Failed to receive Google Ad " + message);
 	}
 	
 	static public bool		addDisplayed	= false;

@@ -53,8 +53,7 @@ public class CyriTiaGUILabel : CyriTiaGUIBase {
 		float width = (MaxOffset.x * scale.x);
 		float height = (MaxOffset.y * scale.y);
 		
-		Rect r = new Rect(x, y, width, height);
-		return r;
+		return new Rect(x, y, width, height);
 	}
 	
 	/// <summary>
@@ -143,10 +142,10 @@ public class CyriTiaGUILabel : CyriTiaGUIBase {
 			offset = new Vector2[k+1];
 			
 			for (int i = 0; i < (k+1); i++) {
-				// The vertical origin depends on MultiLineAlignment. Top (value 0) steps each line
+				// The vertical origin depends on MultiLineAlignment. Top steps each line
 				// down by FontSize. Center puts the middle line at 0. Bottom puts the last line at
 				// 0. With k = 2 and Center, the lines sit at +10, 0 and -10 for FontSize 10.
-				offset[i] = new Vector2(TA == TextAlignment.Left ? 0 : (TA == TextAlignment.Right ? -width[i] : -width[i] / 2f), (int)MultiLineAlignment == 0 ? i * (-FontSize) : (MultiLineAlignment == TopCenterBottom.Center) ? (k / 2f - i) * (FontSize) : (k - i) * FontSize);
+				offset[i] = new Vector2(TA == TextAlignment.Left ? 0 : (TA == TextAlignment.Right ? -width[i] : -width[i] / 2f), MultiLineAlignment == TopCenterBottom.Top ? i * (-FontSize) : (MultiLineAlignment == TopCenterBottom.Center) ? (k / 2f - i) * (FontSize) : (k - i) * FontSize);
 			}
 			int elementcount = 0;
 			int textcount = 0;

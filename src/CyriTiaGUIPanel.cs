@@ -140,8 +140,7 @@ public class CyriTiaGUIPanel : CyriTiaGUIBase {
 		// inside the editor.
 		Type T = Type.GetType("UnityEditor.GameView,UnityEditor");
 		System.Reflection.MethodInfo GetSizeOfMainGameView = T.GetMethod("GetSizeOfMainGameView",System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
-		System.Object Res = GetSizeOfMainGameView.Invoke(null,null);
-		return (Vector2)Res;
+		return (Vector2)GetSizeOfMainGameView.Invoke(null,null);
 	}
 
     /// <summary>

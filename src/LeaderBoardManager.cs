@@ -86,12 +86,12 @@ public static class LeaderBoardManager
         {
             Debug.Log("HandleFacebookUpdate: " + info.ToJson());
         }
-        if (info.Code == 2)
+        if (info.Code == UpdateInfo.CODE_MULTIPLE)
         {
             NetworkManager.POST(string.Format("{0}/crud.php?operation=MergeLeaderBoardEntries", URLHelper.BaseGamesURLWithBundle), info.ToJson(), OnBestScore,false);
             OnTableChanged();
         }
-        else if (info.Code == 1)
+        else if (info.Code == UpdateInfo.CODE_SUCCESS)
         {
             GetBestScore(StorageManager.Data<User>());
         }

@@ -34,7 +34,7 @@ public class Terrain : MonoBehaviour
             // Cleared first so that further contacts do nothing until Restart or Reactivate sets
             // it again.
             Active = false;
-            Player.instance.CancelInvoke("StartBlinking");
+            Player.instance.CancelInvoke(Player.BlinkMethodName);
             Player.instance.Eye.transform.position = Player.instance.ClosedEye.transform.position;
             GameControl.DeadByFall();
             // With AdjustGravity the torque is flipped and scaled by 1 + ln|Position - 3.8|; for
@@ -59,8 +59,8 @@ public class Terrain : MonoBehaviour
         {
             // Anchor X becomes 7 - position/0.65 + 0.2; for example position 1.3 gives 5.2. The
             // connected anchor Y gets the same value.
-            hingeJoint2D.anchor = hingeJoint2D.anchor.SetX(InitPosition - (position / 0.65f) - -0.2f);
-            hingeJoint2D.connectedAnchor = hingeJoint2D.connectedAnchor.SetY(InitPosition - (position / 0.65f) - -0.2f);
+            hingeJoint2D.anchor = hingeJoint2D.anchor.SetX(InitPosition - (position / 0.65f) + 0.2f);
+            hingeJoint2D.connectedAnchor = hingeJoint2D.connectedAnchor.SetY(InitPosition - (position / 0.65f) + 0.2f);
         }
 
         // Both this body and Root are zeroed so that no swing carries over from the previous lap.

@@ -129,7 +129,7 @@ public class GameplayTests
         Assert.Equal(12f, bird.transform.position.x);
         Assert.Equal(0.86f, bird.transform.position.y);
         // The run goes on: upward and forward again.
-        Assert.Equal(new Vector2(Player.ForwardVelocity, 8.8f), bird.rigidbody2D.velocity);
+        Assert.Equal(new Vector2(Player.ForwardVelocity, Player.FlyVelocity), bird.rigidbody2D.velocity);
         Assert.Equal(bird.OpenEye.transform.position.y, bird.Eye.transform.position.y);
         World.Frames(15);
         Assert.Equal(9, bird.gameObject.layer);
