@@ -78,18 +78,18 @@ public class GameSettingsManager : DataManager
             : (FileLocation + "/settings").FromJson<GameSettings>();
 
         CreateDictionary(SelectedGameSettings);
-        SpoofGameSettings();
+        UpdateGameSettings();
     }
 
-    public static void SpoofGameSettings()
+    public static void UpdateGameSettings()
     {
-        NetworkManager.GET(DownloadGameSettingsURL(), OnGameSettinsLoaded);
+        NetworkManager.GET(DownloadGameSettingsURL(), OnGameSettingsLoaded);
         NetworkManager.GET(GetVersionCheckURL(), OnVersionCheck);
     }
 
-    private static void OnGameSettinsLoaded(bool succes, WWW result)
+    private static void OnGameSettingsLoaded(bool success, WWW result)
     {
-        if (succes)
+        if (success)
         {
             File.WriteAllText(FileLocation + "/settings", result.text);
             SelectedGameSettings = (FileLocation + "/settings").FromJson<GameSettings>();
@@ -107,9 +107,9 @@ public class GameSettingsManager : DataManager
         }
     }
 
-    private static void OnVersionCheck(bool succes, WWW result)
+    private static void OnVersionCheck(bool success, WWW result)
     {
-        if (succes)
+        if (success)
         {
             long onlineVersion;
             if (long.TryParse(result.text, out onlineVersion) == false)
@@ -122,7 +122,7 @@ public class GameSettingsManager : DataManager
                 return;
             }
 
-            NetworkManager.GET(DownloadGameSettingsURL(), OnGameSettinsLoaded);
+            NetworkManager.GET(DownloadGameSettingsURL(), OnGameSettingsLoaded);
         }
     }
 

@@ -79,14 +79,14 @@ public class LanguageManager : DataManager
                 ? ((TextAsset) Resources.Load("DefaultLanguage/English")).text.FromJsonString<Language>()
                 : (FileLocation + "/" + systemLanguage).FromJson<Language>();
             CreateDictionary(SelectedLanguage);
-            SpoofLanguage();
+            UpdateLanguage();
         }
     }
 
     /// <summary>
     /// Requests the language list; the language is chosen when the list arrives.
     /// </summary>
-    public static void SpoofLanguage()
+    public static void UpdateLanguage()
     {
         LoadLanguages();
     }

@@ -23,12 +23,12 @@ public class RateHelper : RalroRoSingleton<RateHelper>
 	
 	Dictionary<string, Dictionary<string, string>> languages;
 	/// <summary>
-	/// Loaded on first access so the resource is read only when a prompt text is needed.
+	/// Read from the RateLanguages resource on first access.
 	/// </summary>
 	Dictionary<string, Dictionary<string, string>> Languages { 
 		get { 
 			if (languages == null) {
-				languages = SpoofLanguages();
+				languages = LoadLanguages();
 			}
 			return languages;
 		}
@@ -316,7 +316,7 @@ public class RateHelper : RalroRoSingleton<RateHelper>
 		RatedThisVersion = true;
 	}
 
-	Dictionary<string, Dictionary<string, string>> SpoofLanguages ()
+	Dictionary<string, Dictionary<string, string>> LoadLanguages ()
 	{
 		Dictionary<string, Dictionary<string, string>> retval = new Dictionary<string, Dictionary<string, string>>();
 		
