@@ -37,9 +37,9 @@ public class CyriTiaGUIBackGround : CyriTiaGUIBase
     /// <summary>
     /// Creates the sprite on first use, then points its UVs at the named atlas entry.
     /// </summary>
-    public override void SetTexture( string text )
+    public override void SetTexture( string spriteName )
     {
-        SpriteName = text;
+        SpriteName = spriteName;
 
         if( Sprite == null )
         {
@@ -81,8 +81,7 @@ public class CyriTiaGUIBackGround : CyriTiaGUIBase
     
     public override void SetWorldScale()
     {
-        // Despite its name this is height over width of the atlas entry.
-        float width = SpriteManager.Elements[SpriteName].rect.height / SpriteManager.Elements[SpriteName].rect.width;
+        float heightOverWidth = SpriteManager.Elements[SpriteName].rect.height / SpriteManager.Elements[SpriteName].rect.width;
 
         Debug.Log( Panel.AspectRatio );
         
@@ -90,11 +89,11 @@ public class CyriTiaGUIBackGround : CyriTiaGUIBase
         // the height. A 200x100 entry on a 10-column panel gives 10 by 5.
         if( Panel.AspectRatio > 1.0f )
         {
-            transform.localScale = new Vector3( Panel.Columns, width * Panel.Columns, Depth );
+            transform.localScale = new Vector3( Panel.Columns, heightOverWidth * Panel.Columns, Depth );
         }
         else
         {
-            transform.localScale = new Vector3( Panel.Rows / width, Panel.Rows, Depth );
+            transform.localScale = new Vector3( Panel.Rows / heightOverWidth, Panel.Rows, Depth );
         }
     }
     

@@ -93,15 +93,15 @@ public class CyriTiaGUIBase : RalroRoBehaviour
 
             elements = new Dictionary<string, CyriTiaGUIBase>();
             
-            foreach( Transform tranform in transform )
+            foreach( Transform child in transform )
             {
-                if( tranform.GetComponent<CyriTiaGUIBase>() )
+                if( child.GetComponent<CyriTiaGUIBase>() )
                 {
-                    elements.Add( tranform.name, tranform.GetComponent<CyriTiaGUIBase>() );
+                    elements.Add( child.name, child.GetComponent<CyriTiaGUIBase>() );
                 }
-                else if( tranform.GetComponent<SpriteManager>() )
+                else if( child.GetComponent<SpriteManager>() )
                 {
-                    foreach( Transform subTransform in tranform.GetComponent<SpriteManager>().transform )
+                    foreach( Transform subTransform in child.GetComponent<SpriteManager>().transform )
                     {
                         if( subTransform.GetComponent<CyriTiaGUIBase>() )
                         {
@@ -381,7 +381,7 @@ public class CyriTiaGUIBase : RalroRoBehaviour
         throw new NotSupportedException();
     }
 
-    public virtual void SetTexture( string text )
+    public virtual void SetTexture( string spriteName )
     {
         throw new NotSupportedException();
     }

@@ -56,10 +56,10 @@ public class CyriTiaGUISprite : CyriTiaGUIBase {
 		cachedTransform = base.transform;
 		// The longer side spans the transform's scale. The rect fields are used directly, so a
 		// rect that was never loaded gives 0/0.
-		float iRatio = rect.width / rect.height;
-		float ratio = iRatio > 1 ? iRatio * cachedTransform.lossyScale.x : cachedTransform.lossyScale.x;
-		float z = iRatio > 1 ? cachedTransform.lossyScale.y : iRatio * cachedTransform.lossyScale.y;
-		position = new Rect(cachedTransform.position.x - ratio / 2f, cachedTransform.position.y - z / 2f, ratio, z);
+		float aspect = rect.width / rect.height;
+		float width = aspect > 1 ? aspect * cachedTransform.lossyScale.x : cachedTransform.lossyScale.x;
+		float height = aspect > 1 ? cachedTransform.lossyScale.y : aspect * cachedTransform.lossyScale.y;
+		position = new Rect(cachedTransform.position.x - width / 2f, cachedTransform.position.y - height / 2f, width, height);
 	}
 	
 	public Rect Position {
@@ -147,10 +147,10 @@ public class CyriTiaGUISprite : CyriTiaGUIBase {
 	/// <summary>
 	/// Spritenak ujabb texturara valtoztatasa 
 	/// </summary>
-	/// <param name="text">Sprite nev.</param>
-	public override void SetTexture(string text) {
+	/// <param name="spriteName">Sprite nev.</param>
+	public override void SetTexture(string spriteName) {
 		// Updates the UVs in place. It paints first if no sprite exists yet.
-		rect = SpriteManager.Elements[text].rect;
+		rect = SpriteManager.Elements[spriteName].rect;
 		if (Sprite == null) {
 			this.Paint();
 		}

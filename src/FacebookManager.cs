@@ -217,11 +217,10 @@ public class FacebookManager : ScriptableObject
 
 
 		string[] excludeIds = (this.FriendSelectorExcludeIds == string.Empty) ? null : this.FriendSelectorExcludeIds.Split(',');
-        string filters = this.FriendSelectorFilters;
         FB.AppRequest(
 			this.FriendSelectorMessage,
 			null,
-			filters,
+			this.FriendSelectorFilters,
 			excludeIds,
 			maxRecipients,
 			this.FriendSelectorData,

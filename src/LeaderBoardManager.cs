@@ -30,9 +30,9 @@ public static class LeaderBoardManager
         NetworkManager.GET(CurrentRequestURL, OnLeaderBoardResult, leaderboard);
     }
 
-    private static void OnPopUpClick(bool l)
+    private static void OnPopUpClick(bool ok)
     {
-        if (l == false)
+        if (ok == false)
         {
             OnLeaderBoardLoadCancelled();
         }

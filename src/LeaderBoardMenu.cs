@@ -30,7 +30,7 @@ public class LeaderBoardMenu : RalroRoBehaviour
 
     private PopUpWindow.Window FriendsLoadingWindow;
     
-    private List<CyriTiaGUIBase> Countries = new List<CyriTiaGUIBase>();
+    private List<CyriTiaGUIBase> ScoreRows = new List<CyriTiaGUIBase>();
     private Vector3 StartPosition = new Vector3(0.5f, 0.5f, 1f);
     private Vector3 Step = new Vector3(0, 0.055f);
     
@@ -81,24 +81,24 @@ public class LeaderBoardMenu : RalroRoBehaviour
                 // once 25 rows are filled.
                 if (ElemCount > 25)
                     break;
-                CyriTiaGUIBase Country;
-                // Rows are pooled in Countries and reused across reloads; only missing rows are
+                CyriTiaGUIBase row;
+                // Rows are pooled in ScoreRows and reused across reloads; only missing rows are
                 // instantiated.
-                if (Countries.Count > i)
-                    Country = Countries[i];
+                if (ScoreRows.Count > i)
+                    row = ScoreRows[i];
                 else
                 {
-                    Country = ScoresPanel["Background"]["Scores"].AddChild(ElementSource, StartPosition, item.Name);
-                    Countries.Add(Country);
+                    row = ScoresPanel["Background"]["Scores"].AddChild(ElementSource, StartPosition, item.Name);
+                    ScoreRows.Add(row);
                 }
-                Country["Name"].SetText(item.Name);
-                Country["Number"].SetText(ElemCount.ToString());
-                Country["Score"].SetText(item.Score.ToString());
+                row["Name"].SetText(item.Name);
+                row["Number"].SetText(ElemCount.ToString());
+                row["Score"].SetText(item.Score.ToString());
                 // Odd ranks get a faded tint so alternate rows stripe. The tint is never reset on
                 // reuse, so a pooled row keeps whatever alpha it was last given.
                 if (ElemCount % 2 == 1)
-                    Country.SetColor(Country.ColorTint.SetAlpha(0.1f));
-                Country.SetVisible(true, true);
+                    row.SetColor(row.ColorTint.SetAlpha(0.1f));
+                row.SetVisible(true, true);
                 // Each entry sits one Step (0.055) below the previous, e.g. the third row starts
                 // at 0.745 - 2*0.055 = 0.635.
                 StartPosition -= Step;
@@ -108,9 +108,9 @@ public class LeaderBoardMenu : RalroRoBehaviour
         }
         // Rows beyond the table length are hidden rather than destroyed, so a shorter or not yet
         // loaded table leaves no stale names on screen.
-        for (int j = CurrentLeaderBoard.Table.Count; j < Countries.Count; j++ )
+        for (int j = CurrentLeaderBoard.Table.Count; j < ScoreRows.Count; j++ )
         {
-            Countries[j].SetVisible(false, true);
+            ScoreRows[j].SetVisible(false, true);
         }
 
         ScoresPanel["Background"]["Scores"].SpriteManager.SortDrawingOrder();
@@ -227,7 +227,7 @@ public class LeaderBoardMenu : RalroRoBehaviour
             CurrentFriendsTargetPos = ActiveSettingPos;
             // Friends scores are refetched on every switch to the Friends tab; global ones only
             // when not yet loaded.
-            OnFacebookLoaded();
+            LoadFriendsScores();
         }
         OnLeaderBoardLoaded();
     }
@@ -293,7 +293,7 @@ public class LeaderBoardMenu : RalroRoBehaviour
         }
     }
 
-    private void OnFacebookLoaded()
+    private void LoadFriendsScores()
     {
         if (FB.IsLoggedIn)
         {
@@ -302,10 +302,10 @@ public class LeaderBoardMenu : RalroRoBehaviour
         }
     }
 
-    private void OnFriendsCancelled(bool l)
+    private void OnFriendsCancelled(bool ok)
     {
         // A false argument from the loading popup falls back to the global tab.
-        if (!l)
+        if (!ok)
             SwitchTab(Tabs.Total);
     }
 
@@ -331,10 +331,10 @@ public class LeaderBoardMenu : RalroRoBehaviour
         FriendsLeaderBoard.Table.Clear();
         FriendsLeaderBoard.IsLoaded = true;
 
-        int k = 0;
+        int rank = 0;
         foreach (object score in scoresList) {
             // Rank is the 1-based position in the order the response lists entries.
-            ++k;
+            ++rank;
             
             LeaderBoardEntry entry = new LeaderBoardEntry();
             entry.Name = (string) ((Dictionary<string,object>) ((Dictionary<string,object>) score) ["user"]) ["name"];
@@ -344,7 +344,7 @@ public class LeaderBoardMenu : RalroRoBehaviour
             if ((string) ((Dictionary<string,object>) ((Dictionary<string,object>) score) ["user"]) ["id"] == FB.UserId)
             {
                 FriendsLeaderBoard.MyName = entry.Name;
-                FriendsLeaderBoard.MyRank = k.ToString();
+                FriendsLeaderBoard.MyRank = rank.ToString();
             }
         }
 
@@ -373,22 +373,22 @@ public class LeaderBoardMenu : RalroRoBehaviour
 
     private void ForceScrollPanel(float pos)
     {
-        Transform T_Charter = ScoresPanel["Background"]["Scores"].transform;
+        Transform scores = ScoresPanel["Background"]["Scores"].transform;
         // ElemCount is one past the last shown rank, so ElemCount - 2 indexes the last visible
         // row; this guard keeps that index in range.
-        if (Countries.Count > 0 && Countries.Count > ElemCount - 2)
+        if (ScoreRows.Count > 0 && ScoreRows.Count > ElemCount - 2)
         {
-            T_Charter.position = T_Charter.position.SetY(pos);
+            scores.position = scores.position.SetY(pos);
             // Clamps at the top (0.745 of rows) or when the list has too few rows to fill the view
             // (0.645 / 0.055, about 11.7 rows).
-            if (T_Charter.position.y < ScoresPanel.Panel.Rows * (0.745f) || ElemCount < (0.645f) / Step.y)
+            if (scores.position.y < ScoresPanel.Panel.Rows * (0.745f) || ElemCount < (0.645f) / Step.y)
             {
-                T_Charter.position = T_Charter.position.SetY(Mathf.Lerp(T_Charter.position.y, ScoresPanel.Panel.Rows * (0.745f), .5f));
+                scores.position = scores.position.SetY(Mathf.Lerp(scores.position.y, ScoresPanel.Panel.Rows * (0.745f), .5f));
             }
-            else if (Countries[ElemCount - 2].transform.position.y > ScoresPanel.Panel.Rows * (0.2f))
+            else if (ScoreRows[ElemCount - 2].transform.position.y > ScoresPanel.Panel.Rows * (0.2f))
             {
-                T_Charter.position = T_Charter.position.SetY(Mathf.Lerp(T_Charter.position.y,
-                    T_Charter.position.y - Countries[ElemCount - 2].transform.position.y + (ScoresPanel.Panel.Rows * (0.2f)),
+                scores.position = scores.position.SetY(Mathf.Lerp(scores.position.y,
+                    scores.position.y - ScoreRows[ElemCount - 2].transform.position.y + (ScoresPanel.Panel.Rows * (0.2f)),
                     .5f));
             }
         }
@@ -396,21 +396,21 @@ public class LeaderBoardMenu : RalroRoBehaviour
 
     private void ScrollPanel()
     {
-        Transform T_Charter = ScoresPanel["Background"]["Scores"].transform;
-        if (Countries.Count > 0 && Countries.Count > ElemCount - 2)
+        Transform scores = ScoresPanel["Background"]["Scores"].transform;
+        if (ScoreRows.Count > 0 && ScoreRows.Count > ElemCount - 2)
         {
-            T_Charter.position = T_Charter.position.AddY(deltaY);
-            if (T_Charter.position.y < ScoresPanel.Panel.Rows * (0.745f) || ElemCount < (0.645f) / Step.y)
+            scores.position = scores.position.AddY(deltaY);
+            if (scores.position.y < ScoresPanel.Panel.Rows * (0.745f) || ElemCount < (0.645f) / Step.y)
             {
                 // Caps downward inertia at a quarter of the panel height per frame while bouncing
                 // back from the top.
                 deltaY = Mathf.Max(deltaY, -ScoresPanel.Panel.Rows / 4f);
-                T_Charter.position = T_Charter.position.SetY(Mathf.Lerp(T_Charter.position.y, ScoresPanel.Panel.Rows * (0.745f), .5f));
+                scores.position = scores.position.SetY(Mathf.Lerp(scores.position.y, ScoresPanel.Panel.Rows * (0.745f), .5f));
             }
-            else if (Countries[ElemCount - 2].transform.position.y > ScoresPanel.Panel.Rows * (0.2f))
+            else if (ScoreRows[ElemCount - 2].transform.position.y > ScoresPanel.Panel.Rows * (0.2f))
             {
-                T_Charter.position = T_Charter.position.SetY(Mathf.Lerp(T_Charter.position.y,
-                    T_Charter.position.y - Countries[ElemCount - 2].transform.position.y + (ScoresPanel.Panel.Rows * (0.2f)),
+                scores.position = scores.position.SetY(Mathf.Lerp(scores.position.y,
+                    scores.position.y - ScoreRows[ElemCount - 2].transform.position.y + (ScoresPanel.Panel.Rows * (0.2f)),
                     .5f));
                 deltaY = Mathf.Min(deltaY, ScoresPanel.Panel.Rows / 4f);
             }

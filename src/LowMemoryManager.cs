@@ -4,8 +4,8 @@ public class LowMemoryManager : MonoBehaviour {
 
 	public void ReceivedMemoryWarning(string message) {
 		Debug.Log("Low memory warning received");
-		// Unloading is asynchronous; saving prefs first-class keeps data if the process is then
-		// killed.
+		// Unloading is asynchronous; prefs are saved at once so data survives if the process is
+		// then killed.
 		Resources.UnloadUnusedAssets();
 		PlayerPrefs.Save();
 	}

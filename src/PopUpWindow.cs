@@ -13,7 +13,7 @@ public class PopUpWindow : RalroRoSingleton<PopUpWindow>
 	private static List<Window> Windows = new List<Window>();
 	public CyriTiaGUIPanel panel;
 
-	public delegate void CallBackHandler(bool l);
+	public delegate void CallBackHandler(bool ok);
 
 	public class Window
 	{
@@ -106,7 +106,7 @@ public class PopUpWindow : RalroRoSingleton<PopUpWindow>
 
 	void OnClick(CyriTiaGUIPanel p, Vector2 mousePos)
 	{
-		// Both buttons are tested on every click; hidden buttons are left to the panel's hit test.
+		// Both buttons are tested on every click; a hidden button's own hit test finds nothing.
 		panel["Background"]["OK"].HitTest(mousePos, OnButtonOK);
 		panel["Background"]["Cancel"].HitTest(mousePos, OnButtonCancel);
 	}

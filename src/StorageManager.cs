@@ -79,12 +79,12 @@ public static class StorageManager
     /// </summary>
     private static T Load<T>( Type key ) where T : new()
     {		
-		string val = LoadFromDisk( key );
+		string json = LoadFromDisk( key );
 		T t;
 		
-		if( !string.IsNullOrEmpty( val ) )
+		if( !string.IsNullOrEmpty( json ) )
 		{
-			t = val.FromJsonString<T>();
+			t = json.FromJsonString<T>();
 		}
 		else
 		{
@@ -138,9 +138,9 @@ public static class StorageManager
 		return json.FromJsonString<T>();
 	}
 	
-	private static void SaveToDisk( string data, Type t )
+	private static void SaveToDisk( string json, Type t )
 	{
-		FileHelper.WriteAllTextEncrypted( GetFileName( t ), data );
+		FileHelper.WriteAllTextEncrypted( GetFileName( t ), json );
 	}
 	
 	/// <summary>
