@@ -48,19 +48,19 @@ public static class Program
             }
             else if (clock.Elapsed.TotalSeconds >= waitUntil && lines.TryTake(out line))
             {
-                string[] word = line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
-                if (word.Length == 0 || word[0].StartsWith("#"))
+                string[] words = line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+                if (words.Length == 0 || words[0].StartsWith("#"))
                     continue;
                 Console.WriteLine("> " + line);
-                switch (word[0])
+                switch (words[0])
                 {
                     case "click":
                     case "press":
                     case "drag":
-                        mouseX = Number(word[1]);
-                        mouseY = Number(word[2]);
+                        mouseX = Number(words[1]);
+                        mouseY = Number(words[2]);
                         EngineHost.SetMouse(mouseX, mouseY, true);
-                        release = word[0] == "click";
+                        release = words[0] == "click";
                         break;
                     case "release":
                         EngineHost.SetMouse(mouseX, mouseY, false);
@@ -69,23 +69,23 @@ public static class Program
                         EngineHost.PressKey(KeyCode.Escape);
                         break;
                     case "wait":
-                        waitUntil = clock.Elapsed.TotalSeconds + Number(word[1]);
+                        waitUntil = clock.Elapsed.TotalSeconds + Number(words[1]);
                         break;
                     case "bird":
-                        Player.instance.transform.position = new Vector3(Number(word[1]), Number(word[2]), 0f);
+                        Player.instance.transform.position = new Vector3(Number(words[1]), Number(words[2]), 0f);
                         break;
                     case "hit":
-                        Hit(word[1] == "terrain");
+                        Hit(words[1] == "terrain");
                         break;
                     case "show":
                         Show();
                         break;
                     case "facebook":
-                        FB.HostUserId = word[1];
-                        FB.HostUserName = string.Join(" ", word, 2, word.Length - 2);
+                        FB.HostUserId = words[1];
+                        FB.HostUserName = string.Join(" ", words, 2, words.Length - 2);
                         break;
                     case "friend":
-                        FB.HostScores.Add(new FBScore { Id = word[1], Name = string.Join(" ", word, 2, word.Length - 3), Score = int.Parse(word[word.Length - 1]) });
+                        FB.HostScores.Add(new FBScore { Id = words[1], Name = string.Join(" ", words, 2, words.Length - 3), Score = int.Parse(words[words.Length - 1]) });
                         break;
                     case "quit":
                         return;

@@ -50,13 +50,13 @@ public static class Scene
         GameObject control = Root("GameControl");
         Control = control.AddComponent<GameControl>();
         Control.PanelMenu = Child("Menu", control.transform, 0f, 0f).AddComponent<CyriTiaGUIPanel>();
-        Transform s = Atlas(Control.PanelMenu.transform);
-        Image("Background", s, "Background", 240, 400, 480);
-        Label("Title", s, "FLYER", 240, 600, 64);
-        Label("Best", s, "Best: 0", 240, 520, 28);
-        Label("Score", s, string.Empty, 240, 720, 48);
-        Label("Label", Image("Play", s, "Button", 240, 380, 80, true).transform, "PLAY", 240, 380, 36);
-        Label("Label", Image("Leaderboard", s, "Button", 240, 270, 80, true).transform, "SCORES", 240, 270, 32);
+        Transform sprites = Atlas(Control.PanelMenu.transform);
+        Image("Background", sprites, "Background", 240, 400, 480);
+        Label("Title", sprites, "FLYER", 240, 600, 64);
+        Label("Best", sprites, "Best: 0", 240, 520, 28);
+        Label("Score", sprites, string.Empty, 240, 720, 48);
+        Label("Label", Image("Play", sprites, "Button", 240, 380, 80, true).transform, "PLAY", 240, 380, 36);
+        Label("Label", Image("Leaderboard", sprites, "Button", 240, 270, 80, true).transform, "SCORES", 240, 270, 32);
 
         foreach (GameObject root in Roots)
             root.SetActive(true);
@@ -101,8 +101,8 @@ public static class Scene
             GameObject go = Child("Obstacle" + (i + 1), ground.transform, i * 5f, 0f);
             go.AddComponent<Collider2D>();
             pieces.Obstacles[i] = go.AddComponent<Obstacle>();
-            Rigidbody2D hinge = Child("Root", go.transform, 0f, 7f).AddComponent<Rigidbody2D>();
-            pieces.Obstacles[i].Terrains = new[] { Piece("Top", go.transform, hinge, 2.5f, 1f), Piece("Bottom", go.transform, hinge, -2.5f, -1f) };
+            Rigidbody2D root = Child("Root", go.transform, 0f, 7f).AddComponent<Rigidbody2D>();
+            pieces.Obstacles[i].Terrains = new[] { Piece("Top", go.transform, root, 2.5f, 1f), Piece("Bottom", go.transform, root, -2.5f, -1f) };
         }
         EngineHost.RegisterPrefab("Ground", ground);
 

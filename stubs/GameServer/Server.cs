@@ -27,7 +27,7 @@ namespace GameServer
         }
 
         private readonly WebApplication app;
-        private readonly string data = Path.Combine(AppContext.BaseDirectory, "Data");
+        private readonly string dataFolder = Path.Combine(AppContext.BaseDirectory, "Data");
         private readonly object sync = new object();
         private readonly Dictionary<int, User> users = new Dictionary<int, User>();
         private readonly Dictionary<string, int> facebookIds = new Dictionary<string, int>();
@@ -108,7 +108,7 @@ namespace GameServer
                 case "Authenticate":
                 {
                     User user = body.FromJsonString<User>();
-                    // A user without a device id cannot be signed in: ID -1 marks the failure.
+                    // A user without a user id cannot be signed in: ID -1 marks the failure.
                     if (string.IsNullOrEmpty(user.UserId))
                     {
                         user.ID = -1;
@@ -179,12 +179,12 @@ namespace GameServer
                 }
                 case "Backup":
                 {
-                    string user = query["userid"];
-                    if (!backups.ContainsKey(user))
-                        backups[user] = new Dictionary<string, Backup>();
+                    string userId = query["userid"];
+                    if (!backups.ContainsKey(userId))
+                        backups[userId] = new Dictionary<string, Backup>();
                     JsonElement stamp;
                     using (JsonDocument doc = JsonDocument.Parse(body))
-                        backups[user][query["filename"]] = new Backup { Content = body, TimeStamp = doc.RootElement.TryGetProperty("TimeStamp", out stamp) && stamp.ValueKind == JsonValueKind.String ? stamp.GetString() : null };
+                        backups[userId][query["filename"]] = new Backup { Content = body, TimeStamp = doc.RootElement.TryGetProperty("TimeStamp", out stamp) && stamp.ValueKind == JsonValueKind.String ? stamp.GetString() : null };
                     return "{}";
                 }
                 case "BackupVersions":
@@ -208,14 +208,14 @@ namespace GameServer
 
         private string Version(IQueryCollection query)
         {
-            string settings = Path.Combine(data, "settings.json");
+            string settings = Path.Combine(dataFolder, "settings.json");
             if (query["operation"] == "GetGameSettingsVersion")
                 return File.ReadAllText(settings).FromJsonString<GameSettings>().Version;
             if (query["operation"] == "DownloadGameSettings")
                 return File.ReadAllText(settings);
             if (query.ContainsKey("gamelanguages"))
-                return string.Join("\n", Directory.GetFiles(Path.Combine(data, "Languages"), "*.json").Select(f => Path.GetFileNameWithoutExtension(f)).OrderBy(n => n, StringComparer.Ordinal));
-            string file = Path.Combine(data, "Languages", query["language"] + ".json");
+                return string.Join("\n", Directory.GetFiles(Path.Combine(dataFolder, "Languages"), "*.json").Select(f => Path.GetFileNameWithoutExtension(f)).OrderBy(n => n, StringComparer.Ordinal));
+            string file = Path.Combine(dataFolder, "Languages", query["language"] + ".json");
             if (!query.ContainsKey("language") || !File.Exists(file))
                 return null;
             return query["download"] == "1" ? File.ReadAllText(file) : File.ReadAllText(file).FromJsonString<Language>().Version;

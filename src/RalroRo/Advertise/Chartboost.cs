@@ -21,7 +21,7 @@ namespace RalroRo.Advertise
 
 		public static void Init()
 		{
-			// Only the AdFree flag stops Init and Show here. Pro and pro builds do not, and
+			// Only the AdFree flag stops Init and Show here. The Pro flag and pro builds do not, and
 			// IsAvailable and MoreGames are never gated.
 			if (StorageManager.Data<UserData>().AdFree) return;
 			factory.Init();

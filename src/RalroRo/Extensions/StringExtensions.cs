@@ -21,8 +21,8 @@ namespace RalroRo.Extensions
 					lineLength = wrap ? 0 : lineLength + 1;
 				}
 				sb.Append(word);
-				int newLine = word.LastIndexOf('\n');
-				lineLength = newLine < 0 ? lineLength + word.Length : word.Length - newLine - 1;
+				int lastNewLine = word.LastIndexOf('\n');
+				lineLength = lastNewLine < 0 ? lineLength + word.Length : word.Length - lastNewLine - 1;
 			}
 			return sb.ToString();
 		}

@@ -27,7 +27,7 @@ namespace RalroRo.Settings.Component
 					
 					if (instance == null)
 					{
-						// If not found, autocreate the asset object.
+						// If not found, an in-memory default is used; it is never saved as an asset.
 						instance = CreateInstance<ComponentSettings>();
 					}
 				}

@@ -77,8 +77,7 @@ namespace RalroRo.Settings.Platform
 	    public bool ClearNotifications = true;
 
 	    /// <summary>
-	    /// Separate from the Android fields and spelled "ID" rather than "Id", so values are not
-	    /// shared between the two classes.
+	    /// The iOS counterparts of the Android IDs, spelled "ID" rather than "Id".
 	    /// </summary>
 	    public string AdColonyAppID;
 	    public string AdColonyZoneID;
