@@ -54,7 +54,7 @@ public class AccountTests
     }
 
     [Fact]
-    public void Job13_SignIn()
+    public void SignIn()
     {
         GameServer.Server server = World.Server();
         World.Scene();
@@ -103,7 +103,7 @@ public class AccountTests
     }
 
     [Fact]
-    public void Job13_AuthenticateFails()
+    public void AuthenticateFails()
     {
         GameServer.Server server = World.Server();
         World.Reset();
@@ -123,7 +123,7 @@ public class AccountTests
     }
 
     [Fact]
-    public void Job14_Sessions()
+    public void Sessions()
     {
         GameServer.Server server = World.Server();
         World.Scene();
@@ -152,7 +152,7 @@ public class AccountTests
     }
 
     [Fact]
-    public void Job14_SessionRules()
+    public void SessionRules()
     {
         GameServer.Server server = World.Server();
         World.Reset();
@@ -197,7 +197,7 @@ public class AccountTests
     }
 
     [Fact]
-    public void Job16_CloudBackup()
+    public void CloudBackup()
     {
         World.Server();
         World.Scene();

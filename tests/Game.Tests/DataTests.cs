@@ -26,7 +26,7 @@ public class DataTests
     }
 
     [Fact]
-    public void Job17_LocalisedStrings()
+    public void LocalisedStrings()
     {
         World.Server();
         World.Reset();
@@ -105,7 +105,7 @@ public class DataTests
     }
 
     [Fact]
-    public void Job18_GameSettings()
+    public void GameSettings()
     {
         World.Server();
         World.Reset();

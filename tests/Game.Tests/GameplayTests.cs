@@ -51,7 +51,7 @@ public class GameplayTests
     }
 
     [Fact]
-    public void Job1_PlayARun()
+    public void PlayARun()
     {
         World.Server();
         World.Scene();
@@ -87,7 +87,7 @@ public class GameplayTests
     }
 
     [Fact]
-    public void Job1_RunRules()
+    public void RunRules()
     {
         World.Server();
         World.Scene();
@@ -113,7 +113,7 @@ public class GameplayTests
     }
 
     [Fact]
-    public void Job2_ContinueAfterDeath()
+    public void ContinueAfterDeath()
     {
         World.Scene();
         Play();
@@ -143,7 +143,7 @@ public class GameplayTests
     }
 
     [Fact]
-    public void Job3_GroundRecycling()
+    public void GroundRecycling()
     {
         World.Scene();
         Assert.Equal(new[] { 10f, 20f, 30f }, new[] { 0, 1, 2 }.Select(i => Piece(i).transform.position.x));
@@ -171,7 +171,7 @@ public class GameplayTests
     }
 
     [Fact]
-    public void Job4_TimeControl()
+    public void TimeControl()
     {
         World.Reset();
         Time.timeScale = 0.5f;

@@ -51,7 +51,7 @@ public class GuiTests
     }
 
     [Fact]
-    public void Job5_GuiLayout()
+    public void GuiLayout()
     {
         World.Reset();
         EngineHost.SetScreenSize(600, 1000);
@@ -70,7 +70,7 @@ public class GuiTests
     }
 
     [Fact]
-    public void Job5_LayoutRules()
+    public void LayoutRules()
     {
         World.Scene();
         CyriTiaGUISprite play = (CyriTiaGUISprite)Menu("Play");
@@ -112,7 +112,7 @@ public class GuiTests
     }
 
     [Fact]
-    public void Job6_TextLabels()
+    public void TextLabels()
     {
         World.Scene();
         CyriTiaGUILabel best = (CyriTiaGUILabel)Menu("Best");
@@ -134,7 +134,7 @@ public class GuiTests
     }
 
     [Fact]
-    public void Job6_LabelRules()
+    public void LabelRules()
     {
         World.Scene();
         CyriTiaGUILabel best = (CyriTiaGUILabel)Menu("Best");
@@ -171,7 +171,7 @@ public class GuiTests
     }
 
     [Fact]
-    public void Job7_ButtonsAndTouch()
+    public void ButtonsAndTouch()
     {
         World.Scene();
         // The rating popup is on top: a tap on Play reaches the popup only.
@@ -194,7 +194,7 @@ public class GuiTests
     }
 
     [Fact]
-    public void Job7_ButtonRules()
+    public void ButtonRules()
     {
         World.Scene();
         CyriTiaGUIBase ok = Popup("OK");
@@ -230,7 +230,7 @@ public class GuiTests
     }
 
     [Fact]
-    public void Job8_PopupWindows()
+    public void PopupWindows()
     {
         World.Scene();
         World.Click(Popup("Cancel"));
@@ -271,7 +271,7 @@ public class GuiTests
     }
 
     [Fact]
-    public void Job9_NotificationBanner()
+    public void NotificationBanner()
     {
         // Offline, so that no sign-in shows Facebook's banner meanwhile.
         World.Reset();

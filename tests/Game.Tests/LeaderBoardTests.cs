@@ -60,7 +60,7 @@ public class LeaderBoardTests
     }
 
     [Fact]
-    public void Job10_LeaderboardScreen()
+    public void LeaderboardScreen()
     {
         Seeded();
         Open();
@@ -102,7 +102,7 @@ public class LeaderBoardTests
     }
 
     [Fact]
-    public void Job10_LoadingCancelled()
+    public void LoadingCancelled()
     {
         Seeded();
         TcpListener silent = new TcpListener(IPAddress.Loopback, 0);
@@ -121,7 +121,7 @@ public class LeaderBoardTests
     }
 
     [Fact]
-    public void Job11_FriendsBoardAndInvite()
+    public void FriendsBoardAndInvite()
     {
         Seeded();
         FB.HostUserId = "fb1";
@@ -160,7 +160,7 @@ public class LeaderBoardTests
     }
 
     [Fact]
-    public void Job12_ScoreSync()
+    public void ScoreSync()
     {
         // Another device (server ID 7, best 50) owns Facebook user fb1; this one (best 10) signs in to it.
         World.Server();
@@ -184,7 +184,7 @@ public class LeaderBoardTests
     }
 
     [Fact]
-    public void Job12_HigherScoreWins()
+    public void HigherScoreWins()
     {
         World.Reset();
         World.Server();

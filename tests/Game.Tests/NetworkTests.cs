@@ -12,7 +12,7 @@ public class NetworkTests
     private static readonly string Crud = URLHelper.BaseGamesURLWithBundle + "/crud.php?operation=";
 
     [Fact]
-    public void Job19_Networking()
+    public void Networking()
     {
         GameServer.Server server = World.Server();
         World.Reset();
@@ -39,7 +39,7 @@ public class NetworkTests
     }
 
     [Fact]
-    public void Job19_OfflineTimeoutCancel()
+    public void OfflineTimeoutCancel()
     {
         World.Reset();
         List<string> got = new List<string>();

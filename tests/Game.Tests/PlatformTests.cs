@@ -24,7 +24,7 @@ public class PlatformTests
     }
 
     [Fact]
-    public void Job21_Ads()
+    public void Ads()
     {
         World.Scene();
         GameObject ad = GameObject.Find("AD");
@@ -82,7 +82,7 @@ public class PlatformTests
     }
 
     [Fact]
-    public void Job22_Purchases()
+    public void Purchases()
     {
         World.Reset();
         IAPHelper.IAPBuy("potion1");
@@ -92,7 +92,7 @@ public class PlatformTests
     }
 
     [Fact]
-    public void Job23_Tournaments()
+    public void Tournaments()
     {
         World.Scene();
         string begun = null, exited = null;
@@ -108,7 +108,7 @@ public class PlatformTests
     }
 
     [Fact]
-    public void Job24_Settings()
+    public void Settings()
     {
         World.Reset();
         Assert.Equal("com.example.flyer", ComponentSettings.Instance.Target.ReleaseBundleIdentifier);
@@ -148,7 +148,7 @@ public class PlatformTests
     }
 
     [Fact]
-    public void Job25_LowMemoryAndLogging()
+    public void LowMemoryAndLogging()
     {
         World.Scene();
         StringWriter output = new StringWriter();

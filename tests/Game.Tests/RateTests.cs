@@ -27,7 +27,7 @@ public class RateTests
     }
 
     [Fact]
-    public void Job20_RatingPrompt()
+    public void RatingPrompt()
     {
         Scene();
         Assert.True(PopUpWindow.instance.gameObject.activeSelf);

@@ -16,7 +16,7 @@ public class StorageTests
     }
 
     [Fact]
-    public void Job15_LocalStorage()
+    public void LocalStorage()
     {
         World.Reset();
         User user = StorageManager.Data<User>();
