@@ -225,18 +225,18 @@ public class CyriTiaGUISprite : CyriTiaGUIBase {
 	
 	public override void SetWorldScale() {
 		if (this.GetCachedComponent<CyriTiaGUIPanel>()) return;
-		float Asp = Panel.AspectRatio;
+		float aspect = Panel.AspectRatio;
 		cachedTransform = transform;
-		float Pargx = cachedTransform.parent.lossyScale.y / cachedTransform.parent.lossyScale.x;
+		float parentHeightOverWidth = cachedTransform.parent.lossyScale.y / cachedTransform.parent.lossyScale.x;
 		
 		if (!RatioDependent) {
 			// Negative depth in z matches the -Depth position used in SetWorldPosition.
 			cachedTransform.localScale = new Vector3(Panel.Columns * MaxScale.x,Panel.Rows * MaxScale.y,-Depth).Div(cachedTransform.parent.lossyScale.SetZ(1));
 		} else {
 			if (Panel.AspectRatio > 1) {
-				cachedTransform.localScale = new Vector3(Panel.Rows * MaxScale.y * Asp,Panel.Rows * MaxScale.y ,-Depth).Div(cachedTransform.parent.lossyScale.SetZ(1)).DivX(Asp);
+				cachedTransform.localScale = new Vector3(Panel.Rows * MaxScale.y * aspect,Panel.Rows * MaxScale.y ,-Depth).Div(cachedTransform.parent.lossyScale.SetZ(1)).DivX(aspect);
 			} else {
-				cachedTransform.localScale = new Vector3(Panel.Rows * MaxScale.x * Asp,Panel.Rows * MaxScale.x ,-Depth).Div(cachedTransform.parent.lossyScale.SetZ(1)).DivX(Asp);
+				cachedTransform.localScale = new Vector3(Panel.Rows * MaxScale.x * aspect,Panel.Rows * MaxScale.x ,-Depth).Div(cachedTransform.parent.lossyScale.SetZ(1)).DivX(aspect);
 			}
 		}
 		OriginalSize = cachedTransform.localScale;
